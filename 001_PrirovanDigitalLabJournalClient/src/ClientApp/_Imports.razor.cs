@@ -1,0 +1,5 @@
+namespace Prirovan.DigitalLabJournal.Client;
+
+public partial class _Imports
+{
+}

@@ -1,0 +1,7 @@
+namespace Prirovan.DigitalLabJournal.Application.Common.Contracts.Infrastructure
+{
+    public interface ILocalizationService
+    {
+        string GetString(string key);
+    }
+}

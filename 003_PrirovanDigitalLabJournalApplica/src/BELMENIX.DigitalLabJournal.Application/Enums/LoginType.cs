@@ -1,0 +1,9 @@
+namespace Prirovan.DigitalLabJournal.Application.Enums
+{
+    public enum LoginType
+    {
+        LoginByPassword,
+        LoginByPin,
+        LoginByPattern
+    }
+}
