@@ -8,7 +8,6 @@ using Prirovan.DigitalLabJournal.Application.Database.Abstractions;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Journals;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Journals.Dbo;
 using Prirovan.DigitalLabJournal.Application.ExpectedValueRange;
-using Prirovan.DigitalLabJournal.Application.Journals.Types;
 using Prirovan.DigitalLabJournal.Application.JournalRows.RowValueApi;
 using Prirovan.DigitalLabJournal.Application.JournalVersions;
 using Prirovan.DigitalLabJournal.CrossCutting.Crones;
@@ -224,17 +223,17 @@ namespace Prirovan.DigitalLabJournal.Application.JournalRows.AddJournalRow
                     continue;
                 }
 
-                var expectedValueRangeType = ExpectedValueRangeType.NONE;
+                var expectedValueRangeType = ExpectedValueRangeType.None;
                 if(column.ExpectedValueRange != null)
                 {
                     expectedValueRangeType = this._expectedValueRangeMapper.GetExpectedValueRangeType(column.ExpectedValueRange);
                 }
 
-                if (column.ColumnPrimitiveDataType == PrimitiveDataType.Int)
+                if (column.ColumnPrimitiveDataType == PrimitiveDataType.Integer)
                 {
                     var requestedValue = Int32.Parse(requestedColumn.Value.ToString());
 
-                    if(column.ExpectedValueRange != null && expectedValueRangeType == ExpectedValueRangeType.MIN_MAX)
+                    if(column.ExpectedValueRange != null && expectedValueRangeType == ExpectedValueRangeType.MinMax)
                     {
                         if(column.ExpectedValueRange.MinValue != null && column.ExpectedValueRange.MinValue >= minIntValue)
                         {
@@ -272,7 +271,7 @@ namespace Prirovan.DigitalLabJournal.Application.JournalRows.AddJournalRow
                             continue;
                         }
 
-                        if (column.ExpectedValueRange != null && expectedValueRangeType == ExpectedValueRangeType.MIN_MAX)
+                        if (column.ExpectedValueRange != null && expectedValueRangeType == ExpectedValueRangeType.MinMax)
                         {
                             if (column.ExpectedValueRange.MinValue != null && requestedValue < column.ExpectedValueRange.MinValue)
                             {
@@ -287,7 +286,7 @@ namespace Prirovan.DigitalLabJournal.Application.JournalRows.AddJournalRow
                             }
                         }
 
-                        if (column.ExpectedValueRange != null && expectedValueRangeType == ExpectedValueRangeType.DECIMAL)
+                        if (column.ExpectedValueRange != null && expectedValueRangeType == ExpectedValueRangeType.ExpectedValueWithTolerance)
                         {
                             if (column.ExpectedValueRange.DecimalValue != null && column.ExpectedValueRange.LowerTolerance != null)
                             {
@@ -314,7 +313,7 @@ namespace Prirovan.DigitalLabJournal.Application.JournalRows.AddJournalRow
                     }
                 }
 
-                if (column.ColumnPrimitiveDataType == PrimitiveDataType.String && expectedValueRangeType == ExpectedValueRangeType.REGX)
+                if (column.ColumnPrimitiveDataType == PrimitiveDataType.String && expectedValueRangeType == ExpectedValueRangeType.RegularExpression)
                 {
                     if(column.ExpectedValueRange == null || string.IsNullOrWhiteSpace(column.ExpectedValueRange.Regex))
                     {

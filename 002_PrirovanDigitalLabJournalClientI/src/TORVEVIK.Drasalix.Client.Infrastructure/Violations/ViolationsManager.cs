@@ -17,7 +17,7 @@ public sealed class ViolationsManager : IApiManager
         _snackBarProvider = snackBarProvider;
     }
 
-    public async Task<List<ViolationResponse>> GetAll(bool? tookCareOf, Guid? versionId, DateTimeOffset? occurrenceAfter, CancellationToken cancellationToken)
+    public async Task<List<ViolationResponse>> GetAll(bool? tookCareOf, Guid? versionId = null, DateTimeOffset? occurrenceAfter = null, CancellationToken cancellationToken = default)
     {
         var apiResponse = await _violationsApi.GetAll(tookCareOf, versionId, occurrenceAfter, cancellationToken);
         if (apiResponse.IsSuccessStatusCode)

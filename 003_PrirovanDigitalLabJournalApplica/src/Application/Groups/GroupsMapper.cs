@@ -1,5 +1,3 @@
-using NV.Data.Dbo;
-using NV.Tools.Extensions;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Identities.Dbo;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Journals.Dbo;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Journals.Repositories;

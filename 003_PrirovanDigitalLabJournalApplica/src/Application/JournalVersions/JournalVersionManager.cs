@@ -13,7 +13,6 @@ using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Identities;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Identities.Dbo;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Journals;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Journals.Dbo;
-using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Journals.Dbo.Dto;
 using Prirovan.DigitalLabJournal.Application.Exceptions;
 using Prirovan.DigitalLabJournal.Application.JournalVersions.AddJournalVersion;
 using Prirovan.DigitalLabJournal.Application.JournalVersions.EditJournalVersion;

@@ -38,7 +38,7 @@ internal sealed class JournalsManager
     {
         if (!statuses.Any())
         {
-            statuses.Add(JournalStatus.Opened);
+            statuses.Add(JournalStatus.Unlocked);
         }
 
         var journals = _serviceLocator.JournalRepository.GetAll(statuses, groupName, departmentName);
@@ -105,7 +105,7 @@ internal sealed class JournalsManager
         return updateJournalStatusApi.Status switch
         {
             JournalStatus.Locked => Lock(journal),
-            JournalStatus.Opened => Unlock(journal),
+            JournalStatus.Unlocked => Unlock(journal),
             _ => throw new ArgumentOutOfRangeException(nameof(updateJournalStatusApi.Status))
         };
     }

@@ -1,4 +1,3 @@
-using Prirovan.DigitalLabJournal.Application.JournalRows.InsertRow;
 using Prirovan.DigitalLabJournal.Application.JournalRows.RowValueApi;
 
 namespace Prirovan.DigitalLabJournal.Application.JournalRows.EditJournalRow;

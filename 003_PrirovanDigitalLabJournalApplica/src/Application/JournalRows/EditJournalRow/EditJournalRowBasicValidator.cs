@@ -1,6 +1,5 @@
 using FluentValidation;
 using Microsoft.Extensions.Localization;
-using Prirovan.DigitalLabJournal.Application.JournalRows.InsertRow;
 using Prirovan.DigitalLabJournal.Application.JournalRows.RowValueApi;
 
 namespace Prirovan.DigitalLabJournal.Application.JournalRows.EditJournalRow;

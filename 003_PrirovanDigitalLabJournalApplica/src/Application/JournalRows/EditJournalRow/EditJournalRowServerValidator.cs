@@ -130,7 +130,7 @@ public class EditJournalRowServerValidator : EditJournalRowBasicValidator, IServ
                 continue;
             }
 
-            CrossCutting.Enums.ExpectedValueRangeType expectedValueRangeType = CrossCutting.Enums.ExpectedValueRangeType.NoRuleHasBeenSet;
+            CrossCutting.Enums.ExpectedValueRangeType expectedValueRangeType = CrossCutting.Enums.ExpectedValueRangeType.None;
             
             if(column.ExpectedValueRange != null)
                 expectedValueRangeType = _expectedValueRangeMapper.GetExpectedValueRangeType(column.ExpectedValueRange);

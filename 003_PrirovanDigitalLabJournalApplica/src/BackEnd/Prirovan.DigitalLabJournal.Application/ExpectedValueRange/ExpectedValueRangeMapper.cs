@@ -12,26 +12,26 @@ public sealed class ExpectedValueRangeMapper
     {
         if (expectedValueRange.DecimalValue.HasValue)
         {
-            return ExpectedValueRangeType.MatchingValue;
+            return ExpectedValueRangeType.ExpectedValueWithTolerance;
         }
 
         if (expectedValueRange.MinValue.HasValue || expectedValueRange.MaxValue.HasValue)
         {
-            return ExpectedValueRangeType.Range;
+            return ExpectedValueRangeType.MinMax;
         }
 
         if (!string.IsNullOrWhiteSpace(expectedValueRange.Regex))
         {
-            return ExpectedValueRangeType.RegexMatching;
+            return ExpectedValueRangeType.RegularExpression;
         }
 
-        return ExpectedValueRangeType.NoStrictRange;
+        return ExpectedValueRangeType.None;
     }
 
     public IExpectedValueRangeDbObject? MapCreate(IExpectedValueRangeRepository expectedValueRangeRepository, ExpectedValueRangeApiRequest? expectedValueRange)
     {
         if (expectedValueRange == null ||
-            expectedValueRange.ExpectedValueRangeType == ExpectedValueRangeType.NoStrictRange)
+            expectedValueRange.ExpectedValueRangeType == ExpectedValueRangeType.None)
         {
             return null;
         }
@@ -39,18 +39,18 @@ public sealed class ExpectedValueRangeMapper
         var dboExpectedValueRange = expectedValueRangeRepository.GetInstance();
         switch (expectedValueRange.ExpectedValueRangeType)
         {
-            case ExpectedValueRangeType.MatchingValue:
+            case ExpectedValueRangeType.ExpectedValueWithTolerance:
                 dboExpectedValueRange.DecimalValue = expectedValueRange.DecimalValue;
                 dboExpectedValueRange.LowerTolerance = expectedValueRange.LowerTolerance;
                 dboExpectedValueRange.UpperTolerance = expectedValueRange.UpperTolerance;
                 break;
 
-            case ExpectedValueRangeType.Range:
+            case ExpectedValueRangeType.MinMax:
                 dboExpectedValueRange.MinValue = expectedValueRange.MinValue!;
                 dboExpectedValueRange.MaxValue = expectedValueRange.MaxValue!;
                 break;
 
-            case ExpectedValueRangeType.RegexMatching:
+            case ExpectedValueRangeType.RegularExpression:
                 dboExpectedValueRange.Regex = expectedValueRange.Regex;
                 break;
             default:

@@ -1,5 +1,3 @@
-using Prirovan.DigitalLabJournal.Application.Common.Contracts.Mediator;
-
 namespace Prirovan.DigitalLabJournal.Application.JournalRows.RowValueApi;
 
 /// <summary>

@@ -20,21 +20,21 @@ namespace Prirovan.DigitalLabJournal.Application.JournalVersions.ExpectedValueRa
             {
                 switch (expectedValueRangeApiRequest.ExpectedValueRangeType)
                 {
-                    case ExpectedValueRangeType.Simple:
+                    case ExpectedValueRangeType.None:
                     {
                         break;
                     }
-                    case ExpectedValueRangeType.Tolerance:
+                    case ExpectedValueRangeType.ExpectedValueWithTolerance:
                     {
                         ValidateToleranceExpectedValueRange(context, expectedValueRangeApiRequest);
                         break;
                     }
-                    case ExpectedValueRangeType.Minmax:
+                    case ExpectedValueRangeType.MinMax:
                     {
                         ValidateMinMaxExpectedValueRange(context, expectedValueRangeApiRequest);
                         break;
                     }
-                    case ExpectedValueRangeType.Regexp:
+                    case ExpectedValueRangeType.RegularExpression:
                     {
                         ValidateRegexExpectedValueRange(context, expectedValueRangeApiRequest);
                         break;

@@ -10,7 +10,7 @@ namespace Prirovan.DigitalLabJournal.Application.Groups.AddGroups;
 public class AddGroupServerValidator : AddGroupBasicValidator,
     IServerSideValidation
 {
-    public AddGroupServerValidator(IStringLocalizer<AddGroupApiRequest> localizer,IJournalServiceLocator journalServiceLocator)
+    public AddGroupServerValidator(IStringLocalizer<AddGroupApiRequest> localizer,IJournalServiceLocator journalServiceLocator) : base(localizer)
     {
         RuleFor(v => v.DepartmentId)
             .Must(v => journalServiceLocator.DepartmentRepository.CheckDepartmentExists(v))

@@ -9,7 +9,7 @@ namespace Prirovan.DigitalLabJournal.Application.Groups.EditGroup;
 
 public class EditGroupServerValidator : EditGroupBasicValidator, IServerSideValidation
 {
-    public EditGroupServerValidator(IStringLocalizer<EditGroupApiRequest> localizer, IJournalServiceLocator journalServiceLocator)
+    public EditGroupServerValidator(IStringLocalizer<EditGroupApiRequest> localizer, IJournalServiceLocator journalServiceLocator) : base(localizer)
     {
         RuleFor(v => v.GroupId)
             .Must(v => journalServiceLocator.GroupRepository.CheckGroupExistsInDatabase(v))

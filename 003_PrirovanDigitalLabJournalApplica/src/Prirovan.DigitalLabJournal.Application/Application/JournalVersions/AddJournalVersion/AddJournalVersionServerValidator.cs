@@ -2,6 +2,7 @@ namespace Prirovan.DigitalLabJournal.Application.JournalVersions.AddJournalVersi
 
 using FluentValidation;
 
+using Common.Contracts.Infrastructure.DateAndTime;
 using Common.Contracts.Validation;
 
 using Database.Abstractions.Journals;
@@ -9,6 +10,7 @@ using Database.Abstractions.Journals;
 using Microsoft.Extensions.Localization;
 
 using JournalVersions.ColumnApi;
+using DataTypes;
 
 public sealed class AddJournalVersionServerValidator : 
     AddJournalVersionBasicValidator,
@@ -16,7 +18,9 @@ public sealed class AddJournalVersionServerValidator :
 {
     public AddJournalVersionServerValidator(
         IStringLocalizer<AddJournalVersionApiRequest> addJournalLocalizer,
-        IJournalServiceLocator journalServiceLocator)
+        IJournalServiceLocator journalServiceLocator,
+        IDateTimeOffsetProvider dateTimeProvider,
+        Func<IEnumerable<DataTypeResponse>, ColumnApiRequestBasicValidator> columnApiRequestBasicValidatorResolver) : base(addJournalLocalizer, dateTimeProvider, columnApiRequestBasicValidatorResolver)
     {
         RuleFor(v => v.JournalId)
             .Must(v => journalServiceLocator.JournalRepository.Get([v]).Count > 0)

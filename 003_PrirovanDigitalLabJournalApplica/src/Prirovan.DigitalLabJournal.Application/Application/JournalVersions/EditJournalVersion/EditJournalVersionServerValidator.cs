@@ -10,6 +10,7 @@ using Database.Abstractions.Journals;
 using Microsoft.Extensions.Localization;
 
 using JournalVersions.ColumnApi;
+using DataTypes;
 
 public sealed class EditJournalVersionServerValidator : 
     EditJournalVersionBasicValidator,
@@ -18,7 +19,8 @@ public sealed class EditJournalVersionServerValidator :
     public EditJournalVersionServerValidator(
         IStringLocalizer<EditJournalVersionApiRequest> editJournalLocalizer,
         IJournalServiceLocator journalServiceLocator,
-        IDateTimeOffsetProvider dateTimeProvider)
+        IDateTimeOffsetProvider dateTimeProvider,
+        Func<IEnumerable<DataTypeResponse>, ColumnApiRequestBasicValidator> columnApiRequestBasicValidatorResolver) : base(editJournalLocalizer, dateTimeProvider, columnApiRequestBasicValidatorResolver)
     {
         RuleFor(v => v.JournalId)
             .Must(v => journalServiceLocator.JournalRepository.Get([v]).Count > 0)

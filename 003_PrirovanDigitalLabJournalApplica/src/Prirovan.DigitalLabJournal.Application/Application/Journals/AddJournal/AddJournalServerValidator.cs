@@ -14,7 +14,7 @@ public sealed class AddJournalServerValidator :
 {
     public AddJournalServerValidator(
         IJournalServiceLocator journalServiceLocator,
-        IStringLocalizer<AddJournalApiRequest> localizer)
+        IStringLocalizer<AddJournalApiRequest> localizer) : base(localizer)
     {
         RuleFor(v=> v.DepartmentId)
             .Must(v => journalServiceLocator.DepartmentRepository.CheckDepartmentExists(v))

@@ -5,7 +5,6 @@ using Common.Models.Email;
 
 using Entities.Identity;
 using Features.Account.Commands.Login;
-using Features.Account.Commands.RefreshToken;
 
 public interface IAuthService
 {

@@ -5,7 +5,6 @@ using Prirovan.DigitalLabJournal.Application.Common.Extensions;
 using Prirovan.DigitalLabJournal.Application.Common.Managers;
 using Prirovan.DigitalLabJournal.Application.Common.Models;
 using Prirovan.DigitalLabJournal.Application.Entities.Identity;
-using Prirovan.DigitalLabJournal.Application.Features.Identity.Users.Commands.AddEdit;
 using Prirovan.DigitalLabJournal.Application.Services;
 using Microsoft.Extensions.Localization;
 

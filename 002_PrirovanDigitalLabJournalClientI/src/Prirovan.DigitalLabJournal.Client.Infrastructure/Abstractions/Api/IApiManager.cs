@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Client.Infrastructure.Abstractions.Api;
+
+public interface IApiManager;

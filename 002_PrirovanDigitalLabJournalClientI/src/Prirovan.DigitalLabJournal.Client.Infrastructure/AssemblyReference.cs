@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Client.Infrastructure;
+
+public sealed class AssemblyReference;

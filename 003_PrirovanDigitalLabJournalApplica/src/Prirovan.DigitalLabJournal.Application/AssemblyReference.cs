@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Application;
+
+public sealed class AssemblyReference;

@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Application.Common.Contracts.Validation;
+
+public interface IServerSideValidation;

@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Application.Common.Models.ApplicationOptions.ApplicationIdentityOptions;
+
+public sealed class AppSignInOptions;

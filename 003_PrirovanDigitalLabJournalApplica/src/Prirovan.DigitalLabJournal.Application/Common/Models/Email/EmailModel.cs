@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Application.Common.Models.Email;
+
+public sealed class EmailModel;

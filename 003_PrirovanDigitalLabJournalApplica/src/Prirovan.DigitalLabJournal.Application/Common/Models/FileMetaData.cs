@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Application.Common.Models;
+
+public sealed class FileMetaData;

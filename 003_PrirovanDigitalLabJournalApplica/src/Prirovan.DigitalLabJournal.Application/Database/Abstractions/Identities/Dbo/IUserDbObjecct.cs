@@ -1,0 +1,7 @@
+namespace Prirovan.DigitalLabJournal.Application.Database.Abstractions.Identities.Dbo;
+
+public interface IUserDbObjecct
+{
+    Guid Id { get; }
+    string FullName { get; }
+}

@@ -1,0 +1,6 @@
+namespace Prirovan.DigitalLabJournal.Application.Entities.Settings.IdentitySettings;
+
+public class LockoutSettings
+{
+    public Guid Id { get; set; }
+}

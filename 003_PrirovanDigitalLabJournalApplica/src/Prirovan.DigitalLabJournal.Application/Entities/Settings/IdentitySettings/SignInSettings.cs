@@ -1,0 +1,6 @@
+namespace Prirovan.DigitalLabJournal.Application.Entities.Settings.IdentitySettings;
+
+public class SignInSettings
+{
+    public Guid Id { get; set; }
+}

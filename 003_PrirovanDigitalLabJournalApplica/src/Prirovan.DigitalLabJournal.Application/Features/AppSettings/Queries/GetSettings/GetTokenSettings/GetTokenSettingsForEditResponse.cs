@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Application.Features.AppSettings.Queries.GetSettings.GetTokenSettings;
+
+public sealed class GetTokenSettingsForEditResponse;

@@ -1,0 +1,7 @@
+namespace Prirovan.DigitalLabJournal.Application.Features.Identity.Permissions.Queries.GetPermissions;
+
+public sealed class PermissionItem
+{
+    public Guid Id { get; set; }
+    public string Name { get; set; } = string.Empty;
+}

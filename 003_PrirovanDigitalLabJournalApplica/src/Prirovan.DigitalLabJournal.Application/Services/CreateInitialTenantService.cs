@@ -1,0 +1,3 @@
+namespace Prirovan.DigitalLabJournal.Application.Services;
+
+public sealed class CreateInitialTenantService;

@@ -1,0 +1,5 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting;
+
+public sealed class BinaryLogo
+{
+}

@@ -1,0 +1,6 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
+
+public sealed class ChangelogsEndpoints
+{
+    public string GetAll() => "changelogs";
+}

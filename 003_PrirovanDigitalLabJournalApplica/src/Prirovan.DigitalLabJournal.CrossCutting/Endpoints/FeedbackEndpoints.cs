@@ -1,0 +1,7 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
+
+public sealed class FeedbackEndpoints
+{
+    public string PostAutomaticFeedback() => "errorfeedback/automatic";
+    public string PostUserFeedback() => "errorfeedback/user";
+}

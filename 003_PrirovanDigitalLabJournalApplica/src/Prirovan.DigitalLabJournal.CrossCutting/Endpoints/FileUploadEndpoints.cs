@@ -1,0 +1,6 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
+
+public sealed class FileUploadEndpoints
+{
+    public string UploadFile() => "files";
+}

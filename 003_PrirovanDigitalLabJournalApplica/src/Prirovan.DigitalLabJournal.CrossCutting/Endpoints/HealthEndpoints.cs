@@ -1,0 +1,6 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
+
+public sealed class HealthEndpoints
+{
+    public string Get() => "health";
+}

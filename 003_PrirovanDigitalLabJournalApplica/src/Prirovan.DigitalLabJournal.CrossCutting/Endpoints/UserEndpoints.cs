@@ -1,0 +1,7 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
+
+public sealed class UserEndpoints
+{
+    public string GetUserPermissions(string userId, bool loadingOnDemand) =>
+        $"identity/users/{userId}/permissions?loadingOnDemand={loadingOnDemand}";
+}

@@ -1,0 +1,9 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Enums;
+
+public enum ExpectedValueRangeType
+{
+    None,
+    ExpectedValueWithTolerance,
+    MinMax,
+    RegularExpression
+}

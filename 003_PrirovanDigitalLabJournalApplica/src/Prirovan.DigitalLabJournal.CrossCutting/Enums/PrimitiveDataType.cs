@@ -1,0 +1,11 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Enums;
+
+public enum PrimitiveDataType
+{
+    Boolean,
+    Integer,
+    String,
+    Decimal,
+    DateOnlyOffset,
+    DateTimeOffset
+}

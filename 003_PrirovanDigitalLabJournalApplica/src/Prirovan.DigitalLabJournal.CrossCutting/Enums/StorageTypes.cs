@@ -1,0 +1,5 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Enums;
+
+public enum StorageTypes
+{
+}
