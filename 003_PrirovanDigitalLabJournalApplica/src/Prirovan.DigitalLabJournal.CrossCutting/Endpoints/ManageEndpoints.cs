@@ -14,4 +14,6 @@ public sealed class ManageEndpoints
     public string ChangeEmail() => "account/manage/email";
     public string ConfirmEmailChange() => "account/manage/email/confirm";
     public string ChangePassword() => "account/manage/password";
+    public string ChangePasswordPin() => "account/manage/password-pin";
+    public string ChangePasswordPattern() => "account/manage/password-pattern";
 }

@@ -1,0 +1,9 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Enums;
+
+public enum AppLocalStorage
+{
+    AccessToken,
+    RefreshToken,
+    RequiredChangePassword,
+    NavigationHistory
+}

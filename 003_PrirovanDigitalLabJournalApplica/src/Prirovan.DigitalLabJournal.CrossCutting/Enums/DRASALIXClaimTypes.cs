@@ -1,0 +1,7 @@
+namespace Prirovan.DigitalLabJournal.CrossCutting.Enums;
+
+public enum DRASALIXClaimTypes
+{
+    DepartmentId,
+    MustChangePassword
+}

@@ -1,0 +1,34 @@
+using Prirovan.DigitalLabJournal.Application;
+using Prirovan.DigitalLabJournal.Application.Common.Contracts;
+using Prirovan.DigitalLabJournal.CrossCutting;
+using Prirovan.DigitalLabJournal.Server.Identity;
+using Prirovan.DigitalLabJournal.Server.Persistence;
+using Prirovan.DigitalLabJournal.Server.Services;
+using Prirovan.DigitalLabJournal.Server.Web;
+
+var builder = WebApplication.CreateBuilder(args);
+
+builder.Services.Add_Drasalix_Application();
+builder.Services.Add_Drasalix_CrossCutting();
+builder.Services.AddPersistence(builder.Configuration);
+builder.Services.AddIdentityAndTokens(builder.Configuration);
+builder.Services.AddApiWeb();
+builder.Services.AddScoped<IEmailService, PickupDirectoryEmailService>();
+
+var app = builder.Build();
+
+await app.Services.InitializeDatabaseAsync();
+
+app.UseApiErrors();
+app.UseBlazorFrameworkFiles();
+app.UseStaticFiles();
+app.UseAuthentication();
+app.UseAuthorization();
+
+app.MapGet("api/health", () => Results.Ok());
+app.MapApi();
+app.MapFallbackToFile("index.html");
+
+app.Run();
+
+public partial class Program;

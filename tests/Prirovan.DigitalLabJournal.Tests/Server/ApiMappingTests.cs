@@ -1,0 +1,97 @@
+using System.Net;
+using System.Text.Json;
+using FluentValidation;
+using FluentValidation.Results;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Prirovan.DigitalLabJournal.Application.Common.Models;
+using Prirovan.DigitalLabJournal.Application.Exceptions;
+using Prirovan.DigitalLabJournal.CrossCutting.Exceptions;
+using Prirovan.DigitalLabJournal.Server.Web;
+
+namespace Prirovan.DigitalLabJournal.Tests.Server;
+
+public sealed class ApiMappingTests : IClassFixture<ServerFactory>
+{
+    private readonly ServerFactory _factory;
+
+    public ApiMappingTests(ServerFactory factory) => _factory = factory;
+
+    public static TheoryData<Result<string>, int, string> Results => new()
+    {
+        { Result<string>.Response.Ok("a"), 200, """{"payload":"a"}""" },
+        { Result<string>.Response.Ok(null), 200, """{"payload":null}""" },
+        { Result<string>.Response.Created("a"), 201, """{"payload":"a"}""" },
+        { Result<string>.Response.NoContent("a"), 204, "" },
+        { Result<string>.Response.BadRequest("m"), 400, """{"title":"Bad Request","status":400,"errorMessage":"m","innerException":null,"validationErrors":[{"name":"","reason":"m"}]}""" },
+        { Result<string>.Response.Unauthorized("m", false), 401, """{"title":"Unauthorized","status":401,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
+        { Result<string>.Response.Forbidden("m", false), 403, """{"title":"Forbidden","status":403,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
+        { Result<string>.Response.NotFound("m", false), 404, """{"title":"Not Found","status":404,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
+        { Result<string>.Response.Gone("m", false), 410, """{"title":"Gone","status":410,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
+        { Result<string>.Response.Locked("m", false), 423, """{"title":"Locked","status":423,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
+        { Result<string>.Response.ServerError("m", false), 500, """{"title":"Internal Server Error","status":500,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
+        {
+            Result<string>.Response.AddErrors(new Dictionary<string, string> { ["Name"] = "taken" }, HttpStatusCode.InternalServerError), 500,
+            """{"title":"Internal Server Error","status":500,"errorMessage":null,"innerException":null,"validationErrors":[{"name":"Name","reason":"taken"}]}"""
+        }
+    };
+
+    public static TheoryData<Exception, int> Exceptions => new()
+    {
+        { new NotFoundException("m"), 404 },
+        { new ResourceGoneException("m"), 410 },
+        { new JournalLockedException("m"), 410 },
+        { new VersionOnReleasedException("m"), 400 },
+        { new ApplicationResultException(new Dictionary<string, string> { ["Name"] = "required" }), 400 },
+        { new ValidationException([new ValidationFailure("Columns[0].Name", "required")]), 400 },
+        { new DrasalixException("m"), 500 },
+        { new InvalidOperationException("m", new Exception("inner")), 500 }
+    };
+
+    [Theory]
+    [MemberData(nameof(Results))]
+    public async Task Result_kinds_map_to_status_and_wire_format(Result<string> result, int status, string body)
+    {
+        var context = CreateContext();
+
+        await result.ToHttpResult().ExecuteAsync(context);
+
+        Assert.Equal(status, context.Response.StatusCode);
+        Assert.Equal(body, await ReadBody(context));
+    }
+
+    [Theory]
+    [MemberData(nameof(Exceptions))]
+    public async Task Exceptions_map_to_status_and_wire_format(Exception exception, int status)
+    {
+        var context = CreateContext();
+
+        Assert.True(await new ApiExceptionHandler(NullLogger<ApiExceptionHandler>.Instance).TryHandleAsync(context, exception, CancellationToken.None));
+
+        Assert.Equal(status, context.Response.StatusCode);
+        var error = JsonDocument.Parse(await ReadBody(context)).RootElement;
+        Assert.Equal(status, error.GetProperty("status").GetInt32());
+        if (exception is ApplicationResultException or ValidationException)
+        {
+            Assert.Equal(1, error.GetProperty("validationErrors").GetArrayLength());
+        }
+        else
+        {
+            Assert.Equal(exception.Message, error.GetProperty("errorMessage").GetString());
+            Assert.Equal(exception.InnerException?.Message, error.GetProperty("innerException").GetString());
+        }
+    }
+
+    private DefaultHttpContext CreateContext() => new()
+    {
+        RequestServices = _factory.Services.CreateScope().ServiceProvider,
+        Response = { Body = new MemoryStream() }
+    };
+
+    private static async Task<string> ReadBody(HttpContext context)
+    {
+        context.Response.Body.Position = 0;
+        return await new StreamReader(context.Response.Body).ReadToEndAsync();
+    }
+}

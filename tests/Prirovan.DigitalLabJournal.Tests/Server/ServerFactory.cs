@@ -1,0 +1,60 @@
+using System.Net.Http.Headers;
+using System.Text;
+using System.Text.Json;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Prirovan.DigitalLabJournal.Client.Infrastructure.Services;
+
+namespace Prirovan.DigitalLabJournal.Tests.Server;
+
+/// <summary>The whole server on a fresh SQLite file, seeded as on a first start.</summary>
+public sealed class ServerFactory : WebApplicationFactory<Program>
+{
+    public const string AdminEmail = "admin@digitallabjournal.local";
+    public const string AdminPassword = "Admin123!";
+
+    private readonly string _databasePath = Path.Combine(Path.GetTempPath(), $"digitallabjournal-tests-{Guid.NewGuid():N}.db");
+
+    public TimeSpan? AccessTokenLifetime { get; init; }
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.UseSetting("ConnectionStrings:DefaultConnection", $"Data Source={_databasePath};Pooling=false");
+        builder.UseSetting("Seed:AdminEmail", AdminEmail);
+        builder.UseSetting("Seed:AdminPassword", AdminPassword);
+        if (AccessTokenLifetime is not null)
+        {
+            builder.UseSetting("Jwt:AccessTokenLifetime", AccessTokenLifetime.Value.ToString());
+        }
+    }
+
+    /// <summary>The client's own transport (002 ApiService), its "DefaultClient" pointed at this server.</summary>
+    public ApiService CreateApiService(string? accessToken = null) => new(new ClientFactory(this, accessToken));
+
+    public static JsonElement ReadTokenPayload(string accessToken)
+    {
+        var payload = accessToken.Split('.')[1].Replace('-', '+').Replace('_', '/');
+        payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
+        return JsonDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload))).RootElement;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        File.Delete(_databasePath);
+    }
+
+    private sealed class ClientFactory(ServerFactory factory, string? accessToken) : IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name)
+        {
+            var client = factory.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("http://localhost/api/") });
+            if (accessToken is not null)
+            {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
+            }
+
+            return client;
+        }
+    }
+}
