@@ -1,6 +1,7 @@
 using Prirovan.DigitalLabJournal.Application;
 using Prirovan.DigitalLabJournal.Application.Common.Contracts;
 using Prirovan.DigitalLabJournal.CrossCutting;
+using Prirovan.DigitalLabJournal.Server.Endpoints;
 using Prirovan.DigitalLabJournal.Server.Identity;
 using Prirovan.DigitalLabJournal.Server.Persistence;
 using Prirovan.DigitalLabJournal.Server.Services;
@@ -12,6 +13,7 @@ builder.Services.Add_Drasalix_Application();
 builder.Services.Add_Drasalix_CrossCutting();
 builder.Services.AddPersistence(builder.Configuration);
 builder.Services.AddIdentityAndTokens(builder.Configuration);
+builder.Services.AddExternalLogin(builder.Configuration);
 builder.Services.AddApiWeb();
 builder.Services.AddScoped<IEmailService, PickupDirectoryEmailService>();
 
@@ -22,6 +24,7 @@ await app.Services.InitializeDatabaseAsync();
 app.UseApiErrors();
 app.UseBlazorFrameworkFiles();
 app.UseStaticFiles();
+app.UseUploadedFiles();
 app.UseAuthentication();
 app.UseAuthorization();
 

@@ -11,6 +11,7 @@ using Prirovan.DigitalLabJournal.Application.Common.Models.Identity;
 using Prirovan.DigitalLabJournal.Application.Entities.Identity;
 using Prirovan.DigitalLabJournal.Application.Enums;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
+using Prirovan.DigitalLabJournal.Server.Persistence;
 using static Prirovan.DigitalLabJournal.Application.Features.Account.Commands.RefreshToken.RefreshTokenCommand;
 
 namespace Prirovan.DigitalLabJournal.Server.Identity;
@@ -20,7 +21,8 @@ internal sealed class AuthService(
     ITokenGeneratorService tokenGeneratorService,
     IDateTimeOffsetProvider dateTimeOffsetProvider,
     IOptions<JwtOptions> options,
-    IStringLocalizer<AuthService> localizer) : IAuthService
+    IStringLocalizer<AuthService> localizer,
+    ApplicationDbContext db) : IAuthService
 {
     /// <summary>Checks the password, the PIN or the pattern (by <see cref="LoginCommand.LoginType"/>) against its hash.</summary>
     public async Task<Result<LoginResponse>> Login(LoginCommand request)
@@ -55,7 +57,7 @@ internal sealed class AuthService(
     {
         var accessToken = await tokenGeneratorService.GenerateAccessTokenAsync(user, hasPassword);
         var refreshToken = tokenGeneratorService.GenerateRefreshToken();
-        var expiryTime = dateTimeOffsetProvider.GetNow() + options.Value.RefreshTokenLifetime;
+        var expiryTime = dateTimeOffsetProvider.GetNow() + (await db.GetTokenLifetimesAsync(options.Value)).Refresh;
 
         await userManager.SetAuthenticationTokenAsync(user, RefreshTokenCommandHandler.LoginProvider, RefreshTokenCommandHandler.RefreshTokenName, refreshToken);
         await userManager.SetAuthenticationTokenAsync(user, RefreshTokenCommandHandler.LoginProvider, RefreshTokenCommandHandler.ExpiryTimeName,

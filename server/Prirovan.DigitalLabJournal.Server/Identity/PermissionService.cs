@@ -28,15 +28,20 @@ internal sealed class PermissionService(ApplicationDbContext db, IStringLocalize
             parentName = parent.Name;
         }
 
-        var children = permissions.Where(p => p.Name.StartsWith(parentName + ".") && !p.Name[(parentName.Length + 1)..].Contains('.'));
-        return Result<GetPermissionsResponse>.Response.Ok(new GetPermissionsResponse { Permissions = children.Select(Map).ToList() });
+        return Result<GetPermissionsResponse>.Response.Ok(new GetPermissionsResponse { Permissions = permissions.Where(p => IsChild(p, parentName)).Select(Map).ToList() });
     }
 
     public async Task<Result<GetPermissionsResponse>> GetAllPermissions() =>
         Result<GetPermissionsResponse>.Response.Ok(new GetPermissionsResponse
         {
-            Permissions = (await db.ApplicationPermissions.OrderBy(p => p.Name).ToListAsync()).Select(Map).ToList()
+            Permissions = Tree("Permissions", await db.ApplicationPermissions.OrderBy(p => p.Name).ToListAsync())
         });
+
+    private static List<PermissionItem> Tree(string parentName, List<DrasalixPermission> permissions) =>
+        permissions.Where(p => IsChild(p, parentName)).Select(p => new PermissionItem { Id = p.Id, Name = p.Name, Permissions = Tree(p.Name, permissions) }).ToList();
+
+    private static bool IsChild(DrasalixPermission permission, string parentName) =>
+        permission.Name.StartsWith(parentName + ".") && !permission.Name[(parentName.Length + 1)..].Contains('.');
 
     public async Task<List<PermissionItem>> GetUserPermissionsExceptExcluded(DrasalixUser user)
     {

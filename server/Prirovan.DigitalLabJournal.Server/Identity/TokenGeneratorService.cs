@@ -57,7 +57,7 @@ internal sealed class TokenGeneratorService(ApplicationDbContext db, IOptions<Jw
             Audience = _options.Audience,
             IssuedAt = now,
             NotBefore = now,
-            Expires = now + _options.AccessTokenLifetime,
+            Expires = now + (await db.GetTokenLifetimesAsync(_options)).Access,
             SigningCredentials = new SigningCredentials(_options.SigningKey, SecurityAlgorithms.HmacSha256)
         });
     }

@@ -36,6 +36,8 @@ public sealed class ApplicationDbContext(DbContextOptions<ApplicationDbContext> 
     {
         // SQLite cannot compare DateTimeOffset values: they are kept as UTC ticks.
         configurationBuilder.Properties<DateTimeOffset>().HaveConversion<UtcTicksConverter>();
+        // Guids are kept as lower-case text, as Guid.ToString() writes them, so queries comparing r.Id.ToString() with an id find it.
+        configurationBuilder.Properties<Guid>().HaveConversion<string>();
     }
 
     protected override void OnModelCreating(ModelBuilder builder)
@@ -78,6 +80,12 @@ public sealed class ApplicationDbContext(DbContextOptions<ApplicationDbContext> 
             group.HasMany(g => g.GroupJournals).WithOne().HasForeignKey("GroupId").IsRequired();
         });
         builder.Entity<GroupJournal>().HasOne<Journal>().WithMany().HasForeignKey(g => g.JournalId);
+
+        // Children get their ids from the repositories; added to a tracked parent on an edit, they are inserted, not updated.
+        foreach (var child in new[] { typeof(JournalColumn), typeof(ExpectedValueRange), typeof(JournalRowValueHistory), typeof(GroupJournal) })
+        {
+            builder.Entity(child).Property(nameof(JournalColumn.Id)).ValueGeneratedNever();
+        }
     }
 
     private sealed class UtcTicksConverter() : ValueConverter<DateTimeOffset, long>(

@@ -1,4 +1,6 @@
+using Prirovan.DigitalLabJournal.Application.Changelogs;
 using Prirovan.DigitalLabJournal.Server.Endpoints;
+using Prirovan.DigitalLabJournal.Server.Services;
 
 namespace Prirovan.DigitalLabJournal.Server.Web;
 
@@ -11,6 +13,8 @@ internal static class WebSetup
         services.AddProblemDetails();
         services.AddHttpContextAccessor();
         services.AddLocalization();
+        services.AddSingleton(_ => new ChangelogManager(Path.Combine(AppContext.BaseDirectory, "CHANGELOG.md")));
+        services.AddHostedService<ViolationDetector>();
 
         return services;
     }
@@ -36,7 +40,15 @@ internal static class WebSetup
     {
         var api = app.MapGroup("api").RequireAuthorization().AddEndpointFilter<ValidationFilter>();
         api.MapAccountApi();
+        api.MapManageApi();
         api.MapDepartmentApi();
+        api.MapJournalApi();
+        api.MapJournalRowApi();
+        api.MapGroupApi();
+        api.MapViolationApi();
+        api.MapFeedbackApi();
+        api.MapIdentityApi();
+        api.MapAppSettingsApi();
         app.MapFallback("api/{**path}", () => ApiResults.Error(StatusCodes.Status404NotFound, null)).AllowAnonymous();
 
         return app;

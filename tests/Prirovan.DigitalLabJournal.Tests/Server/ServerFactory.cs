@@ -15,6 +15,9 @@ public sealed class ServerFactory : WebApplicationFactory<Program>
 
     private readonly string _databasePath = Path.Combine(Path.GetTempPath(), $"digitallabjournal-tests-{Guid.NewGuid():N}.db");
 
+    /// <summary>Where this server writes its mails (.eml) and uploaded files.</summary>
+    public string FilesDirectory { get; } = Path.Combine(Path.GetTempPath(), $"digitallabjournal-tests-{Guid.NewGuid():N}");
+
     public TimeSpan? AccessTokenLifetime { get; init; }
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
@@ -22,6 +25,8 @@ public sealed class ServerFactory : WebApplicationFactory<Program>
         builder.UseSetting("ConnectionStrings:DefaultConnection", $"Data Source={_databasePath};Pooling=false");
         builder.UseSetting("Seed:AdminEmail", AdminEmail);
         builder.UseSetting("Seed:AdminPassword", AdminPassword);
+        builder.UseSetting("Email:PickupDirectory", Path.Combine(FilesDirectory, "mails"));
+        builder.UseSetting("Files:UploadPath", Path.Combine(FilesDirectory, "uploads"));
         if (AccessTokenLifetime is not null)
         {
             builder.UseSetting("Jwt:AccessTokenLifetime", AccessTokenLifetime.Value.ToString());
@@ -42,6 +47,10 @@ public sealed class ServerFactory : WebApplicationFactory<Program>
     {
         base.Dispose(disposing);
         File.Delete(_databasePath);
+        if (Directory.Exists(FilesDirectory))
+        {
+            Directory.Delete(FilesDirectory, true);
+        }
     }
 
     private sealed class ClientFactory(ServerFactory factory, string? accessToken) : IHttpClientFactory

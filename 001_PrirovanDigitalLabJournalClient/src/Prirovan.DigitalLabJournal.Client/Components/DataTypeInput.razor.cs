@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
 using Prirovan.DigitalLabJournal.Application.DataTypes;
-using Prirovan.DigitalLabJournal.Client.Components.Common;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
 using Prirovan.DigitalLabJournal.Client.Helpers;
@@ -17,13 +16,6 @@ public partial class DataTypeInput : CancelableComponent
 {
     [Inject] private IStringLocalizer<DataTypeInput> _localizer { get; set; } = null!;
     [Inject] private DataTypesManager _dataTypeManager { get; set; } = null!;
-    [Inject] private NavigationHistory _navigationHistory { get; set; } = null!;
-    [Inject] private NavigationManager _navigationManager { get; set; } = null!;
-    [Inject] private ISnackbar _snackbar { get; set; } = null!;
-    [Inject] private IDialogService _dialogService { get; set; } = null!;
-    [Inject] private IBreadcrumbService _breadcrumbService { get; set; } = null!;
-    [Inject] private ClientNavigationUrls _clientUrls { get; set; } = null!;
-    [Inject] private IAppStateManager _appStateManager { get; set; } = null!;
 
     [CascadingParameter] public EditContext? EditContext { get; set; }
     

@@ -24,13 +24,6 @@ public partial class DefaultCronExpressionDialog
     private string _selectedDefaultExecutionInterval = null!;
 
     [Inject] private IStringLocalizer<DefaultCronExpressionDialog> _localizer { get; set; } = null!;
-    [Inject] private NavigationHistory _navigationHistory { get; set; } = null!;
-    [Inject] private NavigationManager _navigationManager { get; set; } = null!;
-    [Inject] private ISnackbar _snackbar { get; set; } = null!;
-    [Inject] private IDialogService _dialogService { get; set; } = null!;
-    [Inject] private IBreadcrumbService _breadcrumbService { get; set; } = null!;
-    [Inject] private ClientNavigationUrls _clientUrls { get; set; } = null!;
-    [Inject] private IAppStateManager _appStateManager { get; set; } = null!;
 
     private void Cancel()
     {

@@ -7,16 +7,12 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
 using Prirovan.DigitalLabJournal.Application.Journals;
-using Prirovan.DigitalLabJournal.Client.Components.Modals;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
-using Prirovan.DigitalLabJournal.Client.Contracts.Toast;
 using Prirovan.DigitalLabJournal.Client.Extensions;
 using Prirovan.DigitalLabJournal.Client.Helpers;
 using Prirovan.DigitalLabJournal.Client.Layouts;
-using Prirovan.DigitalLabJournal.Client.Models.Format;
 using Prirovan.DigitalLabJournal.Client.Services;
-using Prirovan.DigitalLabJournal.Client.Services.Base;
 
 namespace Prirovan.DigitalLabJournal.Client.Components;
 

@@ -58,7 +58,7 @@ internal sealed class JournalRepository(ApplicationDbContext db) : IJournalRepos
     public bool CheckJournalIsLocked(Guid journalId) => db.Set<Journal>().Any(j => j.Id == journalId && j.LockedOn != null);
 
     public bool CheckJournalExist(Guid departmentId, string name) =>
-        db.Set<Journal>().Any(j => j.DepartmentId == departmentId && j.Name.ToLower() == name.Trim().ToLower());
+        db.Set<Journal>().Any(j => j.DepartmentId == departmentId && j.Name.ToLower() == (name ?? string.Empty).Trim().ToLower());
 
-    public bool CheckQmCodeExist(string qmCode) => db.Set<Journal>().Any(j => j.QMCode.ToLower() == qmCode.Trim().ToLower());
+    public bool CheckQmCodeExist(string qmCode) => db.Set<Journal>().Any(j => j.QMCode.ToLower() == (qmCode ?? string.Empty).Trim().ToLower());
 }

@@ -106,7 +106,7 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account {
             if (!String.IsNullOrEmpty(SelectedLoginType) && Enum.TryParse(SelectedLoginType, out LoginType type))
                 _loginCommand.LoginType = type;
             else
-                _loginCommand.LoginType = LoginType.Default;
+                _loginCommand.LoginType = LoginType.LoginByPassword;
         }
 
         private async Task OnLoginSubmitHandler(LoginCommand loginCommand) {

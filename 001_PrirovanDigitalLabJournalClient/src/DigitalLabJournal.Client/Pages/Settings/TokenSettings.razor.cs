@@ -24,13 +24,6 @@ public partial class TokenSettings
     [Inject] private IAppSettingsClient _appSettingsClient { get; set; }
     [Inject] private SnackbarApiExceptionProvider _snackbarApiExceptionProvider { get; set; }
     [Inject] private IStringLocalizer<TokenSettings> _localizer { get; set; }
-    [Inject] private NavigationHistory _navigationHistory { get; set; }
-    [Inject] private NavigationManager _navigationManager { get; set; }
-    [Inject] private ISnackbar _snackbar { get; set; }
-    [Inject] private IDialogService _dialogService { get; set; }
-    [Inject] private IBreadcrumbService _breadcrumbService { get; set; }
-    [Inject] private ClientNavigationUrls _clientUrls { get; set; }
-    [Inject] private IAppStateManager _appStateManager { get; set; }
 
     private EditContextApiExceptionFallback _editContextApiExceptionFallback;
 

@@ -5,14 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Prirovan.DigitalLabJournal.Application.DataTypes;
-using Prirovan.DigitalLabJournal.Application.DataTypes.GetDataTypes;
 using Prirovan.DigitalLabJournal.Application.JournalVersions.ColumnApi;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
 using Prirovan.DigitalLabJournal.Client.Extensions;
 using Prirovan.DigitalLabJournal.Client.Helpers;
 using Prirovan.DigitalLabJournal.Client.Services;
-using Prirovan.DigitalLabJournal.Client.Shared.Dialogs;
 
 
 namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Journaldesigner.Components;

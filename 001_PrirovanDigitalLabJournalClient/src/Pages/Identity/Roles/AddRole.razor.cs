@@ -38,27 +38,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Identity.Roles
         [Inject]
         private IStringLocalizer<AddRole> _localizer { get; set; } = null!;
 
-        [Inject]
-        private NavigationHistory _navigationHistory { get; set; } = null!;
-
-        [Inject]
-        private NavigationManager _navigationManager { get; set; } = null!;
-
-        [Inject]
-        private ISnackbar _snackbar { get; set; } = null!;
-
-        [Inject]
-        private IDialogService _dialogService { get; set; } = null!;
-
-        [Inject]
-        private IBreadcrumbService _breadcrumbService { get; set; } = null!;
-
-        [Inject]
-        private ClientNavigationUrls _clientUrls { get; set; } = null!;
-
-        [Inject]
-        private IAppStateManager _appStateManager { get; set; } = null!;
-
         private CreateRoleCommand _createRoleCommand = new();
         private List<TreeItemData<PermissionItem>> _permissionItems { get; set; } = [];
         private HashSet<PermissionItem> _selectedPermissions = new();

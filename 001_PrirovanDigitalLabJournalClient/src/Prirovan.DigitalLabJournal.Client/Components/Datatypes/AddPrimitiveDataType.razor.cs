@@ -14,33 +14,23 @@ using Telerik.Blazor;
 using Telerik.Blazor.Components;
 using Microsoft.Extensions.Localization;
 using Prirovan.DigitalLabJournal.Application.Database.Abstractions;
-using Prirovan.DigitalLabJournal.Application.Database.Abstractions.Specifications;
 using Prirovan.DigitalLabJournal.Application.Enums;
-using Prirovan.DigitalLabJournal.Application.Features.Interlocutors.Specifications;
-using Prirovan.DigitalLabJournal.Application.JournalColumns;
 using Prirovan.DigitalLabJournal.Application.Journals;
 using Prirovan.DigitalLabJournal.Application.JournalVersions;
 using Prirovan.DigitalLabJournal.Client.Components.Datatypes;
-using Prirovan.DigitalLabJournal.Client.Components.Dialogs;
-using Prirovan.DigitalLabJournal.Client.Components.Triggers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Providers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
 using Prirovan.DigitalLabJournal.Client.Extensions;
 using Prirovan.DigitalLabJournal.Client.Helpers;
-using Prirovan.DigitalLabJournal.Client.Providers.Dialog;
-using Prirovan.DigitalLabJournal.Client.Providers.DialogParameters;
 using Prirovan.DigitalLabJournal.Client.Services;
 using _Imports = Prirovan.DigitalLabJournal.Client._Imports;
 using MudBlazor;
-using Prirovan.DigitalLabJournal.Application.Datatypes.Responses;
 using Prirovan.DigitalLabJournal.Application.JournalRows.RowValueApi;
 using Prirovan.DigitalLabJournal.Client.Components.Datatypes.SystemTypes.EditorTemplates;
 using Prirovan.DigitalLabJournal.CrossCutting.Enums;
-using Prirovan.DigitalLabJournal.CrossCutting.Errors;
 using Prirovan.DigitalLabJournal.CrossCutting.Exceptions;
 using Prirovan.DigitalLabJournal.CrossCutting.Extensions;
-using Prirovan.DigitalLabJournal.CrossCutting.Interfaces;
 namespace Prirovan.DigitalLabJournal.Client.Components.Datatypes;
 
 public class AddPrimitiveDataType : ComponentBase
@@ -105,10 +95,10 @@ public class AddPrimitiveDataType : ComponentBase
     {
         switch (Column.DataType.PrimitiveDataType)
         {
-            case PrimitiveDataType.Bool:
+            case PrimitiveDataType.Boolean:
                 _addBoolValueRef.ResetToDefaultValue();
                 break;
-            case PrimitiveDataType.Int:
+            case PrimitiveDataType.Integer:
                 _addIntValueRef.ResetToDefaultValue();
                 break;
             case PrimitiveDataType.String:
@@ -130,7 +120,7 @@ public class AddPrimitiveDataType : ComponentBase
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder) {
         switch (Column.DataType.PrimitiveDataType) {
-    case PrimitiveDataType.Bool:
+    case PrimitiveDataType.Boolean:
         __builder.OpenComponent<AddBoolValue>(0);
         __builder.AddComponentParameter(1, "Localizer", (System.Object)(@Localizer));
         __builder.AddComponentParameter(2, "Column", (System.Object)(@Column));
@@ -143,7 +133,7 @@ public class AddPrimitiveDataType : ComponentBase
         );
         __builder.CloseComponent();
         break;
-    case PrimitiveDataType.Int:
+    case PrimitiveDataType.Integer:
         __builder.OpenComponent<AddIntValue>(7);
         __builder.AddComponentParameter(8, "Localizer", (System.Object)(@Localizer));
         __builder.AddComponentParameter(9, "Column", (System.Object)(@Column));

@@ -14,26 +14,6 @@ namespace Prirovan.DigitalLabJournal.Client.Components.Datatypes;
 
 public partial class DisplaySystemDatatype
 {
-    [Inject]
-    private NavigationHistory _navigationHistory { get; set; } = null!;
-
-    [Inject]
-    private NavigationManager _navigationManager { get; set; } = null!;
-
-    [Inject]
-    private ISnackbar _snackbar { get; set; } = null!;
-
-    [Inject]
-    private IDialogService _dialogService { get; set; } = null!;
-
-    [Inject]
-    private IBreadcrumbService _breadcrumbService { get; set; } = null!;
-
-    [Inject]
-    private ClientNavigationUrls _clientUrls { get; set; } = null!;
-
-    [Inject]
-    private IAppStateManager _appStateManager { get; set; } = null!;
 
     [Parameter]
     public IStringLocalizer Localizer { get; set; } = null!;

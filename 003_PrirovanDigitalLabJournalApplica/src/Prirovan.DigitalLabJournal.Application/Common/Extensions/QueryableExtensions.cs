@@ -29,10 +29,9 @@ public static class QueryableExtensions
 
     public static async Task<PagedList<T>> ToPagedListAsync<T>(this IQueryable<T> query, int pageNumber, int rowsPerPage)
     {
-        return new PagedList<T>
+        return new PagedList<T>(await query.Skip((pageNumber - 1) * rowsPerPage).Take(rowsPerPage).ToListAsync())
         {
             TotalRows = await query.CountAsync(),
-            Items = await query.Skip((pageNumber - 1) * rowsPerPage).Take(rowsPerPage).ToListAsync(),
             PageNumber = pageNumber,
             RowsPerPage = rowsPerPage
         };

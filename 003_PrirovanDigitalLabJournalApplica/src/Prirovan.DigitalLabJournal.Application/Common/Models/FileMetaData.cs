@@ -1,3 +1,8 @@
 namespace Prirovan.DigitalLabJournal.Application.Common.Models;
 
-public sealed class FileMetaData;
+public sealed class FileMetaData
+{
+    public string ContentType { get; set; }
+    public string FileName { get; set; }
+    public string FileUri { get; set; }
+}

@@ -129,7 +129,7 @@ namespace Prirovan.DigitalLabJournal.Client.Components.Datatypes.SystemTypes.Edi
             if(_isInputRequired && value is null)
                 yield return _requiredErrorMessage;
 
-            if(Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.NumberMinMax)
+            if(Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.MinMax)
             {
                 if(Column.ExpectedValue?.MinValue is not null && Column.ExpectedValue?.MinValue >= int.MinValue)
                 {

@@ -127,7 +127,7 @@ namespace Prirovan.DigitalLabJournal.Client.Components.Datatypes.SystemTypes.Edi
             if(_isInputRequired && string.IsNullOrEmpty(value))
                 yield return _requiredErrorMessage;
 
-            if(Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.StringRegex)
+            if(Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.RegularExpression)
             {
                 if(Column.ExpectedValue?.Regex is not null && !string.IsNullOrEmpty(value) && !Regex.IsMatch(value, Column.ExpectedValue.Regex))
                     yield return Localizer["The text does not have correct pattern."];

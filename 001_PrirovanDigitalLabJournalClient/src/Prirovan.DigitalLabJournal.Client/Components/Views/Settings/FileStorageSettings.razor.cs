@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
 using Prirovan.DigitalLabJournal.Client.Components;
-using Prirovan.DigitalLabJournal.Client.Components.MainLayout;
 using Prirovan.DigitalLabJournal.Client.Contracts.Consumers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;

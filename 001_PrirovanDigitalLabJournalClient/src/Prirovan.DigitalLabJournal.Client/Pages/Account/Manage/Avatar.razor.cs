@@ -11,7 +11,7 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account.Manage
 
         private Shared.FileUpload.BpFileUpload _fileUploadReference = default!;
 
-        private Components.Forms.DrasalixForm<Features.Identity.Manage.Queries.GetUserAvatar.GetUserAvatarForEditResponse> _drasalixFormRef = default!;
+        private Client.Components.Forms.DrasalixForm<Features.Identity.Manage.Queries.GetUserAvatar.GetUserAvatarForEditResponse> _drasalixFormRef = default!;
 
         [Inject]
         private Contracts.Consumers.IFileUploadClient _fileUploadClient { get; set; } = default!;
@@ -124,7 +124,7 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account.Manage
         {
             var messageText = _localizer["Are you sure you want to save this record?"];
 
-            var isConfirm = await Components.ConfirmDialog.Create(_dialogService, _localizer["Confirm"], messageText, Color.Warning, _localizer["Save"]);
+            var isConfirm = await Client.Components.ConfirmDialog.Create(_dialogService, _localizer["Confirm"], messageText, Color.Warning, _localizer["Save"]);
 
             if (isConfirm)
             {

@@ -5,12 +5,9 @@ using MudBlazor;
 using Prirovan.DigitalLabJournal.Client.Contracts;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
-using Prirovan.DigitalLabJournal.Client.Dialogs;
 using Prirovan.DigitalLabJournal.Client.Helpers;
 using Prirovan.DigitalLabJournal.Client.Services;
 using Prirovan.DigitalLabJournal.Client.Shared;
-using Prirovan.DigitalLabJournal.Client.Shared.Components;
-using Prirovan.DigitalLabJournal.Client.Shared.Layouts;
 
 namespace Prirovan.DigitalLabJournal.Client.Pages.Account.Manage;
 

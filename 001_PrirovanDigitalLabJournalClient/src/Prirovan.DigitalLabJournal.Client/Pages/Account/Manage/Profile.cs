@@ -98,56 +98,73 @@ public class Profile : ComponentBase
                             __builder4.OpenComponent<DrasalixFormField>(17);
                             __builder4.AddAttribute(18, "ChildContent", (RenderFragment)(__builder5 =>
                             {
-                                __Blazor.Prirovan.DigitalLabJournal.Client.Pages.Account.Manage.Profile.TypeInference
-                                    .CreateMudTextField_0(__builder5, 19, 20, _localizer["Email"], 21, Variant.Outlined,
-                                        22, Margin.Dense, 23, true, 24, _userForEdit.Email, 25,
+                                __builder5.OpenComponent<MudTextField<string>>(19);
+                                __builder5.AddComponentParameter(20, "Label", (string)_localizer["Email"]);
+                                __builder5.AddComponentParameter(21, "Variant", Variant.Outlined);
+                                __builder5.AddComponentParameter(22, "Margin", Margin.Dense);
+                                __builder5.AddComponentParameter(23, "ReadOnly", true);
+                                __builder5.AddComponentParameter(24, "Value", _userForEdit.Email);
+                                __builder5.AddComponentParameter(25, "ValueChanged",
                                         Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this,
                                             Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                                                 .CreateInferredEventCallback(this,
                                                     __value => _userForEdit.Email = __value, _userForEdit.Email)));
+                                __builder5.CloseComponent();
                             }));
                             __builder4.CloseComponent();
                             __builder4.AddMarkupContent(26, "\r\n\r\n                ");
                             __builder4.OpenComponent<DrasalixFormField>(27);
                             __builder4.AddAttribute(28, "ChildContent", (RenderFragment)(__builder5 =>
                             {
-                                __Blazor.Prirovan.DigitalLabJournal.Client.Pages.Account.Manage.Profile.TypeInference
-                                    .CreateMudTextField_1(__builder5, 29, 30, () => _userForEdit.Name, 31,
-                                        _localizer["Firstname"], 32, Variant.Outlined, 33, Margin.Dense, 34,
-                                        _userForEdit.Name, 35,
+                                __builder5.OpenComponent<MudTextField<string>>(29);
+                                __builder5.AddComponentParameter(30, "For", (System.Linq.Expressions.Expression<Func<string>>)(() => _userForEdit.Name));
+                                __builder5.AddComponentParameter(31, "Label", (string)_localizer["Firstname"]);
+                                __builder5.AddComponentParameter(32, "Variant", Variant.Outlined);
+                                __builder5.AddComponentParameter(33, "Margin", Margin.Dense);
+                                __builder5.AddComponentParameter(34, "Value", _userForEdit.Name);
+                                __builder5.AddComponentParameter(35, "ValueChanged",
                                         Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this,
                                             Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                                                 .CreateInferredEventCallback(this,
                                                     __value => _userForEdit.Name = __value, _userForEdit.Name)));
+                                __builder5.CloseComponent();
                             }));
                             __builder4.CloseComponent();
                             __builder4.AddMarkupContent(36, "\r\n\r\n                ");
                             __builder4.OpenComponent<DrasalixFormField>(37);
                             __builder4.AddAttribute(38, "ChildContent", (RenderFragment)(__builder5 =>
                             {
-                                __Blazor.Prirovan.DigitalLabJournal.Client.Pages.Account.Manage.Profile.TypeInference
-                                    .CreateMudTextField_2(__builder5, 39, 40, () => _userForEdit.Surname, 41,
-                                        _localizer["Lastname"], 42, Variant.Outlined, 43, Margin.Dense, 44,
-                                        _userForEdit.Surname, 45,
+                                __builder5.OpenComponent<MudTextField<string>>(39);
+                                __builder5.AddComponentParameter(40, "For", (System.Linq.Expressions.Expression<Func<string>>)(() => _userForEdit.Surname));
+                                __builder5.AddComponentParameter(41, "Label", (string)_localizer["Lastname"]);
+                                __builder5.AddComponentParameter(42, "Variant", Variant.Outlined);
+                                __builder5.AddComponentParameter(43, "Margin", Margin.Dense);
+                                __builder5.AddComponentParameter(44, "Value", _userForEdit.Surname);
+                                __builder5.AddComponentParameter(45, "ValueChanged",
                                         Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this,
                                             Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                                                 .CreateInferredEventCallback(this,
                                                     __value => _userForEdit.Surname = __value, _userForEdit.Surname)));
+                                __builder5.CloseComponent();
                             }));
                             __builder4.CloseComponent();
                             __builder4.AddMarkupContent(46, "\r\n\r\n                ");
                             __builder4.OpenComponent<DrasalixFormField>(47);
                             __builder4.AddAttribute(48, "ChildContent", (RenderFragment)(__builder5 =>
                             {
-                                __Blazor.Prirovan.DigitalLabJournal.Client.Pages.Account.Manage.Profile.TypeInference
-                                    .CreateMudTextField_3(__builder5, 49, 50, () => _userForEdit.PhoneNumber, 51,
-                                        _localizer["Phone Number"], 52, Variant.Outlined, 53, Margin.Dense, 54,
-                                        _userForEdit.PhoneNumber, 55,
+                                __builder5.OpenComponent<MudTextField<string>>(49);
+                                __builder5.AddComponentParameter(50, "For", (System.Linq.Expressions.Expression<Func<string>>)(() => _userForEdit.PhoneNumber));
+                                __builder5.AddComponentParameter(51, "Label", (string)_localizer["Phone Number"]);
+                                __builder5.AddComponentParameter(52, "Variant", Variant.Outlined);
+                                __builder5.AddComponentParameter(53, "Margin", Margin.Dense);
+                                __builder5.AddComponentParameter(54, "Value", _userForEdit.PhoneNumber);
+                                __builder5.AddComponentParameter(55, "ValueChanged",
                                         Microsoft.AspNetCore.Components.EventCallback.Factory.Create<string>(this,
                                             Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers
                                                 .CreateInferredEventCallback(this,
                                                     __value => _userForEdit.PhoneNumber = __value,
                                                     _userForEdit.PhoneNumber)));
+                                __builder5.CloseComponent();
                             }));
                             __builder4.CloseComponent();
                         }));

@@ -112,11 +112,17 @@ public class RecoveryCodesDialog : ComponentBase
                         {
                             for (var i = 0; i < RecoveryCodes.Length; i += 2)
                             {
-                                __Blazor.Prirovan.DigitalLabJournal.Client.Pages.Account.Manage.RecoveryCodesDialog.TypeInference.CreateMudListItem_0(__builder5, 25, null, 26, RecoveryCodes[i], 27,
+                                __builder5.OpenComponent<MudListItem<string>>(25);
+                                __builder5.AddComponentParameter(26, "Text", RecoveryCodes[i]);
+                                __builder5.AddComponentParameter(27, "Icon",
                                     "<g><rect fill=\"none\" height=\"24\" width=\"24\"/></g><g><path d=\"M21,10h-8.35C11.83,7.67,9.61,6,7,6c-3.31,0-6,2.69-6,6s2.69,6,6,6c2.61,0,4.83-1.67,5.65-4H13l2,2l2-2l2,2l4-4.04L21,10z M7,15c-1.65,0-3-1.35-3-3c0-1.65,1.35-3,3-3s3,1.35,3,3C10,13.65,8.65,15,7,15z\"/></g>");
+                                __builder5.CloseComponent();
                                 __builder5.AddMarkupContent(28, "\r\n                            <br>\r\n                            ");
-                                __Blazor.Prirovan.DigitalLabJournal.Client.Pages.Account.Manage.RecoveryCodesDialog.TypeInference.CreateMudListItem_1(__builder5, 29, null, 30, RecoveryCodes[i + 1], 31,
+                                __builder5.OpenComponent<MudListItem<string>>(29);
+                                __builder5.AddComponentParameter(30, "Text", RecoveryCodes[i + 1]);
+                                __builder5.AddComponentParameter(31, "Icon",
                                     "<g><rect fill=\"none\" height=\"24\" width=\"24\"/></g><g><path d=\"M21,10h-8.35C11.83,7.67,9.61,6,7,6c-3.31,0-6,2.69-6,6s2.69,6,6,6c2.61,0,4.83-1.67,5.65-4H13l2,2l2-2l2,2l4-4.04L21,10z M7,15c-1.65,0-3-1.35-3-3c0-1.65,1.35-3,3-3s3,1.35,3,3C10,13.65,8.65,15,7,15z\"/></g>");
+                                __builder5.CloseComponent();
                                 __builder5.AddMarkupContent(32, "\r\n                            <br>");
                             }
                         }

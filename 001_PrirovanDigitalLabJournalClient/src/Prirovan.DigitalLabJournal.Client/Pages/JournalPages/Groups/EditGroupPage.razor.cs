@@ -13,6 +13,7 @@ using Prirovan.DigitalLabJournal.Client.Contracts.Services;
 using Prirovan.DigitalLabJournal.Client.Extensions;
 using Prirovan.DigitalLabJournal.Client.Helpers;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.Groups;
+using GroupsMapper = Prirovan.DigitalLabJournal.Client.Infrastructure.Groups.GroupsMapper;
 using Prirovan.DigitalLabJournal.Client.Layouts;
 using Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Groups.Components;
 using Prirovan.DigitalLabJournal.Client.Services;

@@ -19,7 +19,7 @@ public class AddGroupServerValidator : AddGroupBasicValidator,
         RuleFor(v => v)
             .Custom((addGroupApiRequest, context) =>
             {
-                if (journalServiceLocator.GroupRepository.CheckNameExist(addGroupApiRequest.DepartmentId, addGroupApiRequest.Name.Trim()))
+                if (journalServiceLocator.GroupRepository.CheckNameExist(addGroupApiRequest.DepartmentId, addGroupApiRequest.Name?.Trim() ?? string.Empty))
                 {
                     var errorMessage = localizer["Group with name '{0}' already exists in this department", addGroupApiRequest.Name];
 

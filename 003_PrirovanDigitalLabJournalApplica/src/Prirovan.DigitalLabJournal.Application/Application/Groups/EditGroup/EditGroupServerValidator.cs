@@ -22,7 +22,7 @@ public class EditGroupServerValidator : EditGroupBasicValidator, IServerSideVali
         RuleFor(v => v)
             .Custom((editGroupApiRequest, context) =>
             {
-                if (journalServiceLocator.GroupRepository.CheckNameExist(editGroupApiRequest.GroupId, editGroupApiRequest.DepartmentId, editGroupApiRequest.Name.Trim()))
+                if (journalServiceLocator.GroupRepository.CheckNameExist(editGroupApiRequest.GroupId, editGroupApiRequest.DepartmentId, editGroupApiRequest.Name?.Trim() ?? string.Empty))
                 {
                     var errorMessage = localizer["Group with name '{0}' already exists in this department", editGroupApiRequest.Name];
 

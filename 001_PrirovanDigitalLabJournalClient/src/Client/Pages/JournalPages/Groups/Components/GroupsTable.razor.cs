@@ -9,16 +9,12 @@ using MudBlazor;
 using Telerik.Blazor;
 using Telerik.Blazor.Components;
 using Prirovan.DigitalLabJournal.Application.Groups;
-using Prirovan.DigitalLabJournal.Application.Responses;
 using Prirovan.DigitalLabJournal.Client.Components;
-using Prirovan.DigitalLabJournal.Client.Contracts.Cache;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
 using Prirovan.DigitalLabJournal.Client.Helpers;
 using Prirovan.DigitalLabJournal.Client.Layouts;
 using Prirovan.DigitalLabJournal.Client.Services;
-using Prirovan.DigitalLabJournal.Client.Services.Cache;
-using Prirovan.DigitalLabJournal.Client.Services.Database;
 
 namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Groups.Components;
 

@@ -699,8 +699,8 @@ public class VersionDesignerColumnForm : ComponentBase
     private void ConfigureDisplayFormat()
     {
         if(_dataTypeResponse.PrimitiveDataType == PrimitiveDataType.Integer
-            || _dataTypeResponse.PrimitiveDataType == PrimitiveDataType.Timestamp
-            || _dataTypeResponse.PrimitiveDataType == PrimitiveDataType.Stopwatch)
+            || _dataTypeResponse.PrimitiveDataType == PrimitiveDataType.DateTimeOffset
+            || _dataTypeResponse.PrimitiveDataType == PrimitiveDataType.DateOnlyOffset)
         {
             _enableDisplayFormat = true;
             return;
@@ -722,7 +722,7 @@ public class VersionDesignerColumnForm : ComponentBase
 
     private void ConfigureMaxDecimalPlaces()
     {
-        if (_dataTypeResponse?.PrimitiveDataType is PrimitiveDataType.DecimalNumber)
+        if (_dataTypeResponse?.PrimitiveDataType is PrimitiveDataType.Decimal)
         {
             _enableMaxDecimalPlaces = true;
             return;
@@ -734,8 +734,8 @@ public class VersionDesignerColumnForm : ComponentBase
     private void ConfigureDefaultValue()
     {
         if (_dataTypeResponse is not null
-            && _dataTypeResponse.PrimitiveDataType != PrimitiveDataType.Timestamp
-            && _dataTypeResponse.PrimitiveDataType != PrimitiveDataType.Stopwatch)
+            && _dataTypeResponse.PrimitiveDataType != PrimitiveDataType.DateTimeOffset
+            && _dataTypeResponse.PrimitiveDataType != PrimitiveDataType.DateOnlyOffset)
         {
             _enableDefaultValue = true;
             return;
@@ -827,13 +827,13 @@ public class VersionDesignerColumnForm : ComponentBase
         var description = Localizer["Not specified"].Value;
         switch (ColumnApiRequest.ExpectedValueRange.ExpectedValueRangeType)
         {
-            case ExpectedValueRangeType.Equals:
+            case ExpectedValueRangeType.ExpectedValueWithTolerance:
                 description = Localizer["Decimal Value: '{0}', Lower Tolerance: '{1}', Upper Tolerance: '{2}'", ColumnApiRequest.ExpectedValueRange.DecimalValue, ColumnApiRequest.ExpectedValueRange.LowerTolerance, ColumnApiRequest.ExpectedValueRange.UpperTolerance].Value;
                 break;
-            case ExpectedValueRangeType.InRange:
+            case ExpectedValueRangeType.MinMax:
                 description = Localizer["Min Value: '{0}', Max Value: '{1}'", ColumnApiRequest.ExpectedValueRange.MinValue, ColumnApiRequest.ExpectedValueRange.MaxValue].Value;
                 break;
-            case ExpectedValueRangeType.ContainsRegex:
+            case ExpectedValueRangeType.RegularExpression:
                 description = Localizer["Regex: '{0}'", ColumnApiRequest.ExpectedValueRange.Regex].Value;
                 break;
             default:

@@ -7,13 +7,10 @@ using MudBlazor;
 using Microsoft.Extensions.Configuration;
 using Prirovan.DigitalLabJournal.Application.Journals;
 using Prirovan.DigitalLabJournal.Application.JournalVersions;
-using Prirovan.DigitalLabJournal.Client.Contracts.Implementations.Persistence.Journals;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
 using Prirovan.DigitalLabJournal.Client.Helpers;
 using Prirovan.DigitalLabJournal.Client.Layouts;
-using Prirovan.DigitalLabJournal.Client.Pages.AdministrationPages.Shared.Dialogs;
-using Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Shared.Dialog;
 using Prirovan.DigitalLabJournal.Client.Services;
 
 namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Journaldesigner.Components;

@@ -67,7 +67,7 @@ public class ExpectedValueRange : ComponentBase
     {
         base.OnInitialized();
 
-        if (ValueRange?.ExpectedValueRangeType == ExpectedValueRangeType.Tolerance && ValueRange?.DecimalValue is not null)
+        if (ValueRange?.ExpectedValueRangeType == ExpectedValueRangeType.ExpectedValueWithTolerance && ValueRange?.DecimalValue is not null)
         {
             _tolerance = !string.IsNullOrEmpty(DisplayFormat)
                 ? $"{(ValueRange.DecimalValue - ValueRange.LowerTolerance)?.ToString(DisplayFormat)} <> {ValueRange.DecimalValue?.ToString(DisplayFormat)} <> {(ValueRange.DecimalValue + ValueRange.UpperTolerance)?.ToString(DisplayFormat)} {Unit}"
@@ -79,7 +79,7 @@ public class ExpectedValueRange : ComponentBase
                 ? $"{ValueRange.MinValue?.ToString(DisplayFormat)} - {ValueRange.MaxValue?.ToString(DisplayFormat)} {Unit}"
                 : $"{ValueRange.MinValue} - {ValueRange.MaxValue} {Unit}";
         }
-        else if(ValueRange?.ExpectedValueRangeType == ExpectedValueRangeType.String)
+        else if(ValueRange?.ExpectedValueRangeType == ExpectedValueRangeType.RegularExpression)
         {
             if(ValueRange?.Regex is not null)
             {

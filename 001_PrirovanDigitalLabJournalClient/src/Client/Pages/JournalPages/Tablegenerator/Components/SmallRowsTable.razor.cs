@@ -17,7 +17,6 @@ using Prirovan.DigitalLabJournal.Client.Helpers;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.Common;
 using Prirovan.DigitalLabJournal.Client.Layouts;
 using Prirovan.DigitalLabJournal.Client.Services;
-using Prirovan.DigitalLabJournal.CrossCutting.Localization;
 
 namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Tablegenerator.Components;
 
@@ -96,12 +95,5 @@ public partial class SmallRowsTable
     [Inject] private IJSRuntime _jsRuntime { get; set; }
     [Inject] private AuthenticationStateProvider _authenticationStateProvider { get; set; }
     [Inject] private IStringLocalizer<RowsPage> _localizer { get; set; }
-    [Inject] private NavigationHistory _navigationHistory { get; set; }
-    [Inject] private NavigationManager _navigationManager { get; set; }
-    [Inject] private ISnackbar _snackbar { get; set; }
-    [Inject] private IDialogService _dialogService { get; set; }
-    [Inject] private IBreadcrumbService _breadcrumbService { get; set; }
-    [Inject] private ClientNavigationUrls _clientUrls { get; set; }
-    [Inject] private IAppStateManager _appStateManager { get; set; }
     #endregion
 }

@@ -26,20 +26,6 @@ public partial class ViolationsHeader
 
     [Inject]
     private IStringLocalizer<ViolationsPage> _localizer { get; set; }
-    [Inject]
-    private NavigationHistory _navigationHistory { get; set; }
-    [Inject]
-    private NavigationManager _navigationManager { get; set; }
-    [Inject]
-    private ISnackbar _snackbar { get; set; }
-    [Inject]
-    private IDialogService _dialogService { get; set; }
-    [Inject]
-    private IBreadcrumbService _breadcrumbService { get; set; }
-    [Inject]
-    private ClientNavigationUrls _clientUrls { get; set; }
-    [Inject]
-    private IAppStateManager _appStateManager { get; set; }
 
     private async Task TookCareOfChangedHandler(bool? value)
     {

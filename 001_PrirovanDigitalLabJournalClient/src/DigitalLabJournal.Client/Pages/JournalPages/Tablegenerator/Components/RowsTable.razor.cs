@@ -13,7 +13,6 @@ using Prirovan.DigitalLabJournal.Client.Extensions;
 using Prirovan.DigitalLabJournal.Client.Helpers;
 using Prirovan.DigitalLabJournal.Client.Layouts;
 using Prirovan.DigitalLabJournal.Client.Services;
-using Prirovan.DigitalLabJournal.Contracts.Journal.Data.Rows;
 using Telerik.Blazor.Components;
 
 namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Tablegenerator.Components;
@@ -24,20 +23,6 @@ public partial class RowsTable
     private AuthenticationStateProvider _authenticationStateProvider { get; set; }
     [Inject]
     private IStringLocalizer<RowsPage> _localizer { get; set; }
-    [Inject]
-    private NavigationHistory _navigationHistory { get; set; }
-    [Inject]
-    private NavigationManager _navigationManager { get; set; }
-    [Inject]
-    private ISnackbar _snackbar { get; set; }
-    [Inject]
-    private IDialogService _dialogService { get; set; }
-    [Inject]
-    private IBreadcrumbService _breadcrumbService { get; set; }
-    [Inject]
-    private ClientNavigationUrls _clientUrls { get; set; }
-    [Inject]
-    private IAppStateManager _appStateManager { get; set; }
 
     [Parameter]
     public JournalVersionResponse JournalVersion { get; set; }

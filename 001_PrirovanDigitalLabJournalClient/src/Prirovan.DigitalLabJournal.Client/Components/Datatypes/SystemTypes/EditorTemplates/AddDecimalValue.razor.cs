@@ -103,7 +103,7 @@ public class AddDecimalValue : ComponentBase {
             yield return _requiredErrorMessage;
         }
 
-        if (Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.Between
+        if (Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.MinMax
             && Column.ExpectedValue?.MinValue != null
             && value < Column.ExpectedValue?.MinValue) {
             yield return Localizer["The expected minimum value is '{0}'.", Column.ExpectedValue?.MinValue];
@@ -111,11 +111,11 @@ public class AddDecimalValue : ComponentBase {
 
         if (Column.ExpectedValue?.MaxValue != null
             && value > Column.ExpectedValue?.MaxValue
-            && Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.Between) {
+            && Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.MinMax) {
             yield return Localizer["The expected maximum value is '{0}'.", Column.ExpectedValue?.MaxValue];
         }
 
-        if (Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.IsBetweenTolerance) {
+        if (Column.ExpectedValue?.ExpectedValueRangeType == ExpectedValueRangeType.ExpectedValueWithTolerance) {
             if (Column.ExpectedValue?.LowerTolerance != null
             && Column.ExpectedValue.LowerTolerance != null
             && value < Column.ExpectedValue?.DecimalValue - Math.Abs((decimal)Column.ExpectedValue?.LowerTolerance)) {

@@ -23,13 +23,6 @@ public partial class EditGroupForm : CancelableComponent
     [Inject] private SnackbarManagerApiExceptionProvider _snackBarProvider { get; set; }
     [Inject] private JournalsManager _journalsManager { get; set; }
     [Inject] private IStringLocalizer<EditGroupPage> _localizer { get; set; }
-    [Inject] private Services.NavigationHistory _navigationHistory { get; set; }
-    [Inject] private NavigationManager _navigationManager { get; set; }
-    [Inject] private ISnackbar _snackbar { get; set; }
-    [Inject] private IDialogService _dialogService { get; set; }
-    [Inject] private IBreadcrumbService _breadcrumbService { get; set; }
-    [Inject] private ClientNavigationUrls _clientUrls { get; set; }
-    [Inject] private IAppStateManager _appStateManager { get; set; }
 
     [Parameter] public EventCallback<EditGroupApiRequest> OnSubmit { get; set; }
 

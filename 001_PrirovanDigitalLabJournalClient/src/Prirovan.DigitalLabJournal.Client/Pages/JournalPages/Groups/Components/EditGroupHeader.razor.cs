@@ -13,13 +13,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Groups.Components
 public partial class EditGroupHeader
 {
     [Inject] private IStringLocalizer<EditGroupPage> _localizer { get; set; }
-    [Inject] private NavigationHistory _navigationHistory { get; set; }
-    [Inject] private NavigationManager _navigationManager { get; set; }
-    [Inject] private ISnackbar _snackbar { get; set; }
-    [Inject] private IDialogService _dialogService { get; set; }
-    [Inject] private IBreadcrumbService _breadcrumbService { get; set; }
-    [Inject] private ClientNavigationUrls _clientUrls { get; set; }
-    [Inject] private IAppStateManager _appStateManager { get; set; }
 
     [Parameter] public string GroupName { get; set; }
 

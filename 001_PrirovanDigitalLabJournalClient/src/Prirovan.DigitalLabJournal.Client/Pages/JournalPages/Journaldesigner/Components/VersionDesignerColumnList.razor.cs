@@ -1,10 +1,8 @@
-using _ = Prirovan.DigitalLabJournal.Application.JournalVersions.JournalVersion;
 using __ = Prirovan.DigitalLabJournal.Client.Helpers.ClientNavigationUrls.Journaldesigner;
 using Prirovan.DigitalLabJournal.Application.JournalVersions.ColumnApi;
 using Prirovan.DigitalLabJournal.Client.Layouts;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.ExpectedValueRanges;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.JournalColumns;
-using Prirovan.DigitalLabJournal.Client.Infrastructure.Validators;
 using Prirovan.DigitalLabJournal.Client.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
@@ -28,27 +26,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Journaldesigner.C
 
         [Inject]
         private JournalColumnsMapper _journalColumnsMapper { get; set; }
-
-        [Inject]
-        private NavigationHistory _navigationHistory { get; set; }
-
-        [Inject]
-        private NavigationManager _navigationManager { get; set; }
-
-        [Inject]
-        private ISnackbar _snackbar { get; set; }
-
-        [Inject]
-        private IDialogService _dialogService { get; set; }
-
-        [Inject]
-        private IBreadcrumbService _breadcrumbService { get; set; }
-
-        [Inject]
-        private ClientNavigationUrls _clientUrls { get; set; }
-
-        [Inject]
-        private IAppStateManager _appStateManager { get; set; }
 
         [Parameter]
         public IStringLocalizer Localizer { get; set; }

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
-using Prirovan.DigitalLabJournal.Application.JournalVersions.AssayApi;
 using Prirovan.DigitalLabJournal.Application.JournalVersions.ExpectedValueRangeApi;
 using Prirovan.DigitalLabJournal.Client.Components.Forms;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
@@ -15,13 +14,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Journaldesigner.C
 
 public partial class VersionDesignerExpectedValueRangeForm
 {
-    [Inject] private NavigationHistory _navigationHistory { get; set; } = null!;
-    [Inject] private NavigationManager _navigationManager { get; set; } = null!;
-    [Inject] private ISnackbar _snackbar { get; set; } = null!;
-    [Inject] private IDialogService _dialogService { get; set; } = null!;
-    [Inject] private IBreadcrumbService _breadcrumbService { get; set; } = null!;
-    [Inject] private ClientNavigationUrls _clientUrls { get; set; } = null!;
-    [Inject] private IAppStateManager _appStateManager { get; set; } = null!;
     
     [Parameter] public IStringLocalizer Localizer { get; set; } = null!;
     [Parameter] public ExpectedValueRangeApiRequest ExpectedValueRange { get; set; } = null!;
@@ -48,7 +40,7 @@ public partial class VersionDesignerExpectedValueRangeForm
         get => ExpectedValueRange.ExpectedValueRangeType.ToString();
         set
         {
-            var expectedValueRangeType = ExpectedValueRangeType.AllValues;
+            var expectedValueRangeType = ExpectedValueRangeType.None;
 
             if (!string.IsNullOrWhiteSpace(value))
             {
@@ -71,13 +63,13 @@ public partial class VersionDesignerExpectedValueRangeForm
 
         switch (ExpectedValueRange.ExpectedValueRangeType)
         {
-            case ExpectedValueRangeType.Tolereance:
+            case ExpectedValueRangeType.ExpectedValueWithTolerance:
                 _showToleranceSection = true;
                 break;
             case ExpectedValueRangeType.MinMax:
                 _showMinMaxSection = true;
                 break;
-            case ExpectedValueRangeType.Text:
+            case ExpectedValueRangeType.RegularExpression:
                 _showRegexSection = true;
                 break;
             default:
@@ -116,7 +108,7 @@ public partial class VersionDesignerExpectedValueRangeForm
     {
         switch (ExpectedValueRange.ExpectedValueRangeType)
         {
-            case ExpectedValueRangeType.AllValues:
+            case ExpectedValueRangeType.None:
                 ExpectedValueRange.MinValue = null;
                 ExpectedValueRange.MaxValue = null;
                 ExpectedValueRange.DecimalValue = null;
@@ -124,7 +116,7 @@ public partial class VersionDesignerExpectedValueRangeForm
                 ExpectedValueRange.UpperTolerance = null;
                 ExpectedValueRange.Regex = null;
                 break;
-            case ExpectedValueRangeType.Tolereance:
+            case ExpectedValueRangeType.ExpectedValueWithTolerance:
                 ExpectedValueRange.MinValue = null;
                 ExpectedValueRange.MaxValue = null;
                 ExpectedValueRange.Regex = null;
@@ -135,7 +127,7 @@ public partial class VersionDesignerExpectedValueRangeForm
                 ExpectedValueRange.UpperTolerance = null;
                 ExpectedValueRange.Regex = null;
                 break;
-            case ExpectedValueRangeType.Text:
+            case ExpectedValueRangeType.RegularExpression:
                 ExpectedValueRange.MinValue = null;
                 ExpectedValueRange.MaxValue = null;
                 ExpectedValueRange.DecimalValue = null;

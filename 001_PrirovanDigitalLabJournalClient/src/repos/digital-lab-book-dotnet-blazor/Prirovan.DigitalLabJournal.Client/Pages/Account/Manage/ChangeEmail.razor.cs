@@ -24,20 +24,6 @@ public partial class ChangeEmail
     private SnackbarApiExceptionProvider _snackbarApiExceptionProvider { get; set; } = default!;
     [Inject]
     private IStringLocalizer<ChangeEmail> _localizer { get; set; } = default!;
-    [Inject]
-    private NavigationHistory _navigationHistory { get; set; } = default!;
-    [Inject]
-    private NavigationManager _navigationManager { get; set; } = default!;
-    [Inject]
-    private ISnackbar _snackbar { get; set; } = default!;
-    [Inject]
-    private IDialogService _dialogService { get; set; } = default!;
-    [Inject]
-    private IBreadcrumbService _breadcrumbService { get; set; } = default!;
-    [Inject]
-    private ClientNavigationUrls _clientUrls { get; set; } = default!;
-    [Inject]
-    private IAppStateManager _appStateManager { get; set; } = default!;
 
     [CascadingParameter]
     public Task<AuthenticationState> AuthenticationState { get; set; } = default!;

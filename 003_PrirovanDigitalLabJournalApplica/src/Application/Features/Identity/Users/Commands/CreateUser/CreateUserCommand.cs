@@ -34,7 +34,7 @@ public sealed record CreateUserCommand : IRequest<Result<CreateUserResponse>>
     public bool RequiredChangePassword { get; set; } = true;
     public Guid? DepartmentId { get; set; }
     public IReadOnlyList<string> AssignedRoleIds { get; set; }
-    public IReadOnlyList<string> AttachmentUris { get; set; }
+    public IReadOnlyList<string> AttachmentUris { get; set; } = [];
 
     public DrasalixUser MapToEntity()
     {

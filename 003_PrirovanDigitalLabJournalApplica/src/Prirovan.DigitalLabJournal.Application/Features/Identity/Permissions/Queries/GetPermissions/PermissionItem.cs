@@ -4,4 +4,5 @@ public sealed class PermissionItem
 {
     public Guid Id { get; set; }
     public string Name { get; set; } = string.Empty;
+    public List<PermissionItem> Permissions { get; set; } = [];
 }

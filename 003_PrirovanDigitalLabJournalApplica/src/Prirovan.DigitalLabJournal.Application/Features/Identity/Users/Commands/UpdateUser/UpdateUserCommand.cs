@@ -1,6 +1,9 @@
+using MediatR;
+using Prirovan.DigitalLabJournal.Application.Common.Models;
+
 namespace Prirovan.DigitalLabJournal.Application.Features.Identity.Users.Commands.UpdateUser;
 
-public sealed record UpdateUserCommand
+public sealed record UpdateUserCommand : IRequest<Result<string>>
 {
     public string? Id { get; set; }
     public string? Email { get; set; }

@@ -2,26 +2,16 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.Localization;
 using MudBlazor;
-using Prirovan.DigitalLabJournal.Application.Favorites.CopyFavorites;
-using Prirovan.DigitalLabJournal.Application.JournalFavorites;
-using Prirovan.DigitalLabJournal.Application.JournalNumberRangeCategories;
-using Prirovan.DigitalLabJournal.Application.JournalNumberRangeCategories.SearchJournalNumberRangeCategories;
 using Prirovan.DigitalLabJournal.Application.JournalVersions;
 using Prirovan.DigitalLabJournal.Application.JournalVersions.ColumnApi;
 using Prirovan.DigitalLabJournal.Application.JournalVersions.EditJournalVersion;
-using Prirovan.DigitalLabJournal.Application.JournalVersions.GetJournalVersionForReview;
 using Prirovan.DigitalLabJournal.Application.Journals;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
 using Prirovan.DigitalLabJournal.Client.Helpers;
-using Prirovan.DigitalLabJournal.Client.Infrastructure.Auth;
 using Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Journaldesigner.Components;
 using Prirovan.DigitalLabJournal.Client.Services;
-using Prirovan.DigitalLabJournal.Client.Shared.Layout;
 using Prirovan.DigitalLabJournal.CrossCutting.Constants;
-using Prirovan.DigitalLabJournal.Domain.Entities.Clients;
-using Prirovan.DigitalLabJournal.Domain.Entities.Favorites;
-using Prirovan.DigitalLabJournal.Domain.Exceptions;
 
 namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Journaldesigner;
 

@@ -1,0 +1,15 @@
+global using Microsoft.AspNetCore.Authorization;
+global using Microsoft.AspNetCore.Components.Authorization;
+global using Microsoft.AspNetCore.Components;
+global using Microsoft.Extensions.Localization;
+global using MudBlazor;
+global using Prirovan.DigitalLabJournal.Application.JournalRows.AddJournalRow;
+global using Prirovan.DigitalLabJournal.Application.JournalRows;
+global using Prirovan.DigitalLabJournal.Application.JournalVersions;
+global using Prirovan.DigitalLabJournal.Application.Journals;
+global using Prirovan.DigitalLabJournal.Client.Components;
+global using Prirovan.DigitalLabJournal.Client.Infrastructure.JournalRows;
+global using Prirovan.DigitalLabJournal.Client.Infrastructure.JournalVersions;
+global using Prirovan.DigitalLabJournal.Client.Infrastructure.Journals;
+global using Prirovan.DigitalLabJournal.Client.Layouts;
+global using Prirovan.DigitalLabJournal.CrossCutting.Enums;

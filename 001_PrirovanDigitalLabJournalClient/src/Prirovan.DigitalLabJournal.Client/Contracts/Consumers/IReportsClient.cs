@@ -1,0 +1,5 @@
+namespace Prirovan.DigitalLabJournal.Client.Contracts.Consumers;
+
+public interface IReportsClient
+{
+}

@@ -1,0 +1,6 @@
+namespace Prirovan.DigitalLabJournal.Client.Contracts.Providers;
+
+public interface IAccessTokenProvider
+{
+    Task<string?> GetAccessToken();
+}

@@ -1,0 +1,6 @@
+namespace Prirovan.DigitalLabJournal.Client.Contracts.Services;
+
+public interface INavigationService
+{
+    void NavigateTo(string url);
+}

@@ -1,0 +1,9 @@
+namespace Prirovan.DigitalLabJournal.Client.Enums;
+
+public enum ReportStatus
+{
+    Pending,
+    InProgress,
+    Completed,
+    Failed
+}

@@ -1,0 +1,7 @@
+namespace Prirovan.DigitalLabJournal.Client.Models.Identity;
+
+public enum ExternalLoginProvider
+{
+    Undefined,
+    Microsoft
+}
