@@ -1,6 +1,4 @@
 using System.Net;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.Extensions.DependencyInjection;
 using Prirovan.DigitalLabJournal.Application.Enums;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
 using Prirovan.DigitalLabJournal.Application.Features.AppSettings.Commands.UpdateSettings.UpdateFileStorageSettings;
@@ -138,8 +136,7 @@ public sealed class UserAdministrationApiTests : IClassFixture<ServerFactory>
             PasswordPin = "2468", ConfirmPasswordPin = "2468", AssignedRoleIds = [viewer.Id]
         });
         Assert.True(created.IsSuccessStatusCode);
-        var contentRoot = _factory.Services.GetRequiredService<IWebHostEnvironment>().ContentRootPath;
-        Assert.Contains(Directory.GetFiles(Path.Combine(contentRoot, "mails"), "*.eml"), file => File.ReadAllText(file).Contains(email));
+        Assert.Contains(Directory.GetFiles(Path.Combine(_factory.FilesDirectory, "mails"), "*.eml"), file => File.ReadAllText(file).Contains(email));
         Assert.Contains((await api.Get<List<UserItem>>(_users.GetUsers())).Payload, u => u.Email == email);
 
         Assert.Equal(["Permissions.Journals.View"], await _factory.PermissionsOf(email, "2468", LoginType.LoginByPin));

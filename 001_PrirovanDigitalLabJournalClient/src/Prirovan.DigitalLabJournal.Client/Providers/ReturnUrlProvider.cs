@@ -17,7 +17,7 @@ public sealed class ReturnUrlProvider : IReturnUrlProvider
     public async Task<string> GetReturnUrl()
     {
         var returnUrl = await _localStorageService.GetItemAsync<string>(ReturnUrlKey);
-        return string.IsNullOrWhiteSpace(returnUrl) ? "/" : returnUrl;
+        return string.IsNullOrWhiteSpace(returnUrl) ? "journals" : returnUrl;
     }
 
     public async Task SetReturnUrl(string returnUrl) => await _localStorageService.SetItemAsync(ReturnUrlKey, returnUrl);
