@@ -26,7 +26,7 @@ public sealed class SnackbarApiExceptionProvider
         if (!string.IsNullOrEmpty(apiErrorResponse.ErrorMessage))
             sb.AppendLine(apiErrorResponse.ErrorMessage);
 
-        foreach (var validationError in apiErrorResponse.ValidationErrors ?? [])
+        foreach (var validationError in (apiErrorResponse.ValidationErrors ?? []).Where(error => error.Reason != apiErrorResponse.ErrorMessage))
             sb.AppendLine(validationError.Reason);
 
         _snackbar.Add(sb.ToString(), Severity.Error, options => options.CloseAfterNavigation = true);
