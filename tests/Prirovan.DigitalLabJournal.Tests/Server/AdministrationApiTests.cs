@@ -17,6 +17,7 @@ using Prirovan.DigitalLabJournal.Application.Features.Identity.Users.Commands.Up
 using Prirovan.DigitalLabJournal.Application.Features.Identity.Users.Queries.GetUserForEdit;
 using Prirovan.DigitalLabJournal.Application.Features.Identity.Users.Queries.GetUserPermissions;
 using Prirovan.DigitalLabJournal.Application.Features.Identity.Users.Queries.GetUsers;
+using Prirovan.DigitalLabJournal.Client.Consumers;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.Services;
 using Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
 using Prirovan.DigitalLabJournal.CrossCutting.Enums;
@@ -172,6 +173,28 @@ public sealed class UserAdministrationApiTests : IClassFixture<ServerFactory>
 
         Assert.True((await api.Delete<string>(_users.DeleteUser(userId))).IsSuccessStatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await api.Get<GetUserForEditResponse>(_users.GetUser(userId))).StatusCode);
+    }
+
+    [Fact]
+    public async Task The_client_users_consumer_lists_creates_edits_grants_and_deletes()
+    {
+        var users = new UsersClient(await _factory.LoginAsAdmin(), _users);
+        var email = $"consumer-{Guid.NewGuid():N}@digitallabjournal.local";
+        var created = await users.CreateUser(new CreateUserCommand { Email = email, Name = "Con", Surname = "Sumer", AssignedRoleIds = [] });
+        Assert.True(created.IsSuccessStatusCode);
+        Assert.Contains((await users.GetUsers()).Payload, u => u.Email == email);
+
+        var command = new Client.Mapper.UsersMapper().Map((await users.GetUser(created.Payload.Id)).Payload);
+        Assert.True((await users.UpdateUser(command with { Name = "Renamed" })).IsSuccessStatusCode);
+        Assert.Equal("Renamed", (await users.GetUser(created.Payload.Id)).Payload.Name);
+
+        var tree = (await users.GetUserPermissions(new() { UserId = created.Payload.Id })).Payload.RequestedPermissions;
+        var grant = new GrantOrRevokeUserPermissionsCommand { UserId = created.Payload.Id, SelectedPermissionIds = [tree[0].Id] };
+        Assert.True((await users.GrantOrRevokeUserPermissions(grant)).IsSuccessStatusCode);
+        Assert.Single((await users.GetUserPermissions(new() { UserId = created.Payload.Id })).Payload.SelectedPermissions);
+
+        Assert.True((await users.DeleteUser(created.Payload.Id)).IsSuccessStatusCode);
+        Assert.DoesNotContain((await users.GetUsers()).Payload, u => u.Email == email);
     }
 }
 
