@@ -220,7 +220,7 @@ public class QrCodeScanPage : ComponentBase
         var baseUrl = _urlProvider.Domain;
 
         // If it's not a localhost, add the tenant name to the URL
-        if (!baseUrl.Contains("localhost", StringComparison.OrdinalIgnoreCase))
+        if (!string.IsNullOrEmpty(_navigationManager.GetTenantName()) && !baseUrl.Contains("localhost", StringComparison.OrdinalIgnoreCase))
         {
             baseUrl = $"{_navigationManager.GetTenantName()}.{baseUrl}";
         }
