@@ -176,6 +176,7 @@ public class DeleteJournalPage : CancelableComponent
         }
         finally
         {
+            _appStateManager.OverlayVisible = false;
             _isInitialized = true;
         }
     }
