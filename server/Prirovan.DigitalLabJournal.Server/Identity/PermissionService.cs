@@ -45,11 +45,16 @@ internal sealed class PermissionService(ApplicationDbContext db, IStringLocalize
 
     public async Task<List<PermissionItem>> GetUserPermissionsExceptExcluded(DrasalixUser user)
     {
-        var roleIds = db.UserRoles.Where(ur => ur.UserId == user.Id).Select(ur => ur.RoleId);
-        var names = db.RoleClaims.Where(c => roleIds.Contains(c.RoleId) && c.ClaimType == ApplicationUserManager.PermissionsClaimType).Select(c => c.ClaimValue)
-            .Union(db.UserClaims.Where(c => c.UserId == user.Id && c.ClaimType == ApplicationUserManager.PermissionsClaimType).Select(c => c.ClaimValue));
-
+        var names = UserPermissionNames(db, user.Id);
         return (await db.ApplicationPermissions.Where(p => names.Contains(p.Name)).OrderBy(p => p.Name).ToListAsync()).Select(Map).ToList();
+    }
+
+    /// <summary>The permission names of the user's roles and of the user.</summary>
+    public static IQueryable<string> UserPermissionNames(ApplicationDbContext db, Guid userId)
+    {
+        var roleIds = db.UserRoles.Where(ur => ur.UserId == userId).Select(ur => ur.RoleId);
+        return db.RoleClaims.Where(c => roleIds.Contains(c.RoleId) && c.ClaimType == ApplicationUserManager.PermissionsClaimType).Select(c => c.ClaimValue!)
+            .Union(db.UserClaims.Where(c => c.UserId == userId && c.ClaimType == ApplicationUserManager.PermissionsClaimType).Select(c => c.ClaimValue!));
     }
 
     private static PermissionItem Map(DrasalixPermission permission) => new() { Id = permission.Id, Name = permission.Name };

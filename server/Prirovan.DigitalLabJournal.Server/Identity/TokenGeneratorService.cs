@@ -22,11 +22,7 @@ internal sealed class TokenGeneratorService(ApplicationDbContext db, IOptions<Jw
     {
         var roleIds = db.UserRoles.Where(ur => ur.UserId == user.Id).Select(ur => ur.RoleId);
         var roleNames = await db.Roles.Where(r => roleIds.Contains(r.Id)).Select(r => r.Name!).ToListAsync();
-        var permissions = await db.RoleClaims
-            .Where(c => roleIds.Contains(c.RoleId) && c.ClaimType == ApplicationUserManager.PermissionsClaimType)
-            .Select(c => c.ClaimValue!)
-            .Union(db.UserClaims.Where(c => c.UserId == user.Id && c.ClaimType == ApplicationUserManager.PermissionsClaimType).Select(c => c.ClaimValue!))
-            .ToListAsync();
+        var permissions = await PermissionService.UserPermissionNames(db, user.Id).ToListAsync();
 
         var claims = new List<Claim>
         {
