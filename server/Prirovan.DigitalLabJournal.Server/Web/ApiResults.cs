@@ -18,14 +18,12 @@ public static class ApiResults
     public static async Task<IResult> ToHttpResult<T>(this Task<Result<T>> result) => (await result).ToHttpResult();
 
     public static IResult Error(int status, string? message, IEnumerable<KeyValuePair<string, string>>? errors = null, string? innerException = null) =>
-        Results.Json(CreateError(status, message, errors, innerException), statusCode: status);
-
-    public static ApiErrorResponse CreateError(int status, string? message, IEnumerable<KeyValuePair<string, string>>? errors = null, string? innerException = null) => new()
-    {
-        Title = ReasonPhrases.GetReasonPhrase(status),
-        Status = status,
-        ErrorMessage = message,
-        InnerException = innerException,
-        ValidationErrors = (errors ?? []).Select(error => new ApiErrorResponse.ValidationError { Name = error.Key, Reason = error.Value }).ToList()
-    };
+        Results.Json(new ApiErrorResponse
+        {
+            Title = ReasonPhrases.GetReasonPhrase(status),
+            Status = status,
+            ErrorMessage = message,
+            InnerException = innerException,
+            ValidationErrors = (errors ?? []).Select(error => new ApiErrorResponse.ValidationError { Name = error.Key, Reason = error.Value }).ToList()
+        }, statusCode: status);
 }
