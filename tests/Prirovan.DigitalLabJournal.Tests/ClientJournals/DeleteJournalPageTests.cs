@@ -1,5 +1,6 @@
 using Blazored.LocalStorage;
 using Bunit;
+using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
 using Prirovan.DigitalLabJournal.Client;
@@ -22,6 +23,7 @@ public sealed class DeleteJournalPageTests(ServerFactory factory) : IClassFixtur
             new LoginCommand { Email = ServerFactory.AdminEmail, Password = ServerFactory.AdminPassword });
         await using var client = new ClientContext(factory);
         client.Services.Add_Policies();
+        client.Services.AddCascadingAuthenticationState();
         await client.Services.GetRequiredService<ILocalStorageService>().SetItemAsync(nameof(AppLocalStorage.AccessToken), login.Payload.AuthResponse.AccessToken);
 
         var page = client.Render<DeleteJournalPage>(p => p.Add(h => h.JournalId, journal.Id));
