@@ -1,5 +1,6 @@
 using Blazored.LocalStorage;
 using Bunit;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
@@ -24,6 +25,7 @@ public sealed class DeleteJournalPageTests(ServerFactory factory) : IClassFixtur
         await using var client = new ClientContext(factory);
         client.Services.Add_Policies();
         client.Services.AddCascadingAuthenticationState();
+        client.Services.AddTransient<IAuthorizationService, DefaultAuthorizationService>();
         await client.Services.GetRequiredService<ILocalStorageService>().SetItemAsync(nameof(AppLocalStorage.AccessToken), login.Payload.AuthResponse.AccessToken);
 
         var page = client.Render<DeleteJournalPage>(p => p.Add(h => h.JournalId, journal.Id));
