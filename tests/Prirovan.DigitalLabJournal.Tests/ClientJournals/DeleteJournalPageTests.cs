@@ -3,6 +3,7 @@ using Bunit;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
 using Prirovan.DigitalLabJournal.Client;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
@@ -28,6 +29,7 @@ public sealed class DeleteJournalPageTests(ServerFactory factory) : IClassFixtur
         client.Services.AddTransient<IAuthorizationService, DefaultAuthorizationService>();
         await client.Services.GetRequiredService<ILocalStorageService>().SetItemAsync(nameof(AppLocalStorage.AccessToken), login.Payload.AuthResponse.AccessToken);
 
+        client.Render<MudPopoverProvider>();
         var page = client.Render<DeleteJournalPage>(p => p.Add(h => h.JournalId, journal.Id));
 
         page.WaitForAssertion(() => Assert.Contains(journal.QMCode, page.Markup), TimeSpan.FromSeconds(10));
