@@ -31,6 +31,7 @@ app.UseAuthorization();
 app.MapGet("api/health", () => Results.Ok());
 app.MapApi();
 app.MapFallbackToFile("index.html");
+app.MapFallbackToFile("account/{**path}", "index.html");
 
 app.Run();
 

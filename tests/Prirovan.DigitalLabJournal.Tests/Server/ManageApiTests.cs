@@ -127,6 +127,8 @@ public sealed class ManageApiTests : IClassFixture<ServerFactory>
         Assert.True((await api.Get<CheckUser2FaStateResponse>(_manage.CheckUser2FaState())).Payload.IsTwoFactorEnabled);
 
         Assert.True((await Login(email)).Payload.RequiresTwoFactor);
+        using var page = await _factory.CreateClient().GetAsync($"/account/loginWith2Fa/{email}");
+        Assert.Equal("text/html", page.Content.Headers.ContentType!.MediaType);
         var anonymous = _factory.CreateApiService();
         var twoFactor = new LoginWith2FaCommand { UserName = email, Password = Password, TwoFactorCode = "000000" };
         Assert.Equal(HttpStatusCode.BadRequest, (await anonymous.Post<LoginWith2FaCommand, LoginWith2FaResponse>(_account.LoginWith2Fa(), twoFactor)).StatusCode);
