@@ -147,6 +147,7 @@ public class UserRolesForAdd : ComponentBase
       if (result)
       {
          _roleItems.Remove(item);
+         await OnAssignedRolesChanged.InvokeAsync(_roleItems);
       }
    }
 
