@@ -24,7 +24,7 @@ internal sealed class AuthService(
     IStringLocalizer<AuthService> localizer,
     ApplicationDbContext db) : IAuthService
 {
-    /// <summary>Checks the password, the PIN or the pattern (by <see cref="LoginCommand.LoginType"/>) against its hash.</summary>
+    /// <summary>Checks the password, the PIN or the pattern (by <see cref="LoginCommand.LoginType"/>) against its hash, then that the account is confirmed.</summary>
     public async Task<Result<LoginResponse>> Login(LoginCommand request)
     {
         var user = await userManager.FindByEmailAsync(request.Email) ?? await userManager.FindByNameAsync(request.Email);
@@ -40,6 +40,13 @@ internal sealed class AuthService(
         {
             return Result<LoginResponse>.Response.AddErrors(
                 new Dictionary<string, string> { [nameof(LoginCommand.Password)] = localizer["Invalid login attempt."] },
+                System.Net.HttpStatusCode.BadRequest);
+        }
+
+        if (userManager.Options.SignIn.RequireConfirmedAccount && !await userManager.IsEmailConfirmedAsync(user))
+        {
+            return Result<LoginResponse>.Response.AddErrors(
+                new Dictionary<string, string> { [nameof(LoginCommand.Email)] = localizer["Your email is not confirmed yet: open the link in the activation email first."] },
                 System.Net.HttpStatusCode.BadRequest);
         }
 

@@ -16,7 +16,7 @@ internal static class IdentitySetup
     {
         services.Configure<JwtOptions>(configuration.GetSection(JwtOptions.SectionName));
 
-        services.AddIdentity<DrasalixUser, DrasalixRole>()
+        services.AddIdentity<DrasalixUser, DrasalixRole>(options => options.SignIn.RequireConfirmedAccount = true)
             .AddUserManager<ApplicationUserManager>()
             .AddRoleManager<ApplicationRoleManager>()
             .AddEntityFrameworkStores<ApplicationDbContext>()

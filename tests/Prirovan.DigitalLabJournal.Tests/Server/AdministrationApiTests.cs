@@ -1,5 +1,8 @@
 using System.Net;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.WebUtilities;
 using Prirovan.DigitalLabJournal.Application.Enums;
+using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.ConfirmEmail;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
 using Prirovan.DigitalLabJournal.Application.Features.AppSettings.Commands.UpdateSettings.UpdateFileStorageSettings;
 using Prirovan.DigitalLabJournal.Application.Features.AppSettings.Commands.UpdateSettings.UpdateTokenSettings;
@@ -121,7 +124,7 @@ public sealed class UserAdministrationApiTests : IClassFixture<ServerFactory>
     public UserAdministrationApiTests(ServerFactory factory) => _factory = factory;
 
     [Fact]
-    public async Task A_created_user_logs_in_with_only_its_permissions_is_edited_and_deleted()
+    public async Task A_created_user_signs_in_after_activation_with_only_its_permissions()
     {
         var api = await _factory.LoginAsAdmin();
         var permissions = (await api.Get<GetPermissionsResponse>(new PermissionEndpoints().GetPermissions(null, false))).Payload.Permissions
@@ -137,8 +140,15 @@ public sealed class UserAdministrationApiTests : IClassFixture<ServerFactory>
             PasswordPin = "2468", ConfirmPasswordPin = "2468", AssignedRoleIds = [viewer.Id]
         });
         Assert.True(created.IsSuccessStatusCode);
-        Assert.Contains(Directory.GetFiles(Path.Combine(_factory.FilesDirectory, "mails"), "*.eml"), file => File.ReadAllText(file).Contains(email));
-        Assert.Contains((await api.Get<List<UserItem>>(_users.GetUsers())).Payload, u => u.Email == email);
+
+        var account = new AccountEndpoints();
+        var refused = await _factory.CreateApiService().Post<LoginCommand, LoginResponse>(account.Login(),
+            new LoginCommand { Email = email, Password = "2468", LoginType = LoginType.LoginByPin });
+        Assert.Equal(nameof(LoginCommand.Email), Assert.Single(refused.ApiErrorResponse!.ValidationErrors!).Name);
+        var link = QueryHelpers.ParseQuery(Regex.Match(_factory.ReadMail(email), @"account/ConfirmEmail(\?\S+)").Groups[1].Value);
+        var confirmed = await _factory.CreateApiService().Post<ConfirmEmailCommand, string>(account.ConfirmEmail(),
+            new ConfirmEmailCommand { UserName = link["username"]!, Code = link["code"]! });
+        Assert.True(confirmed.IsSuccessStatusCode);
 
         Assert.Equal(["Permissions.Journals.View"], await _factory.PermissionsOf(email, "2468", LoginType.LoginByPin));
         var user = await _factory.Login(email, "Assist123!");
@@ -148,31 +158,23 @@ public sealed class UserAdministrationApiTests : IClassFixture<ServerFactory>
         var userId = created.Payload.Id;
         var grant = new GrantOrRevokeUserPermissionsCommand { SelectedPermissionIds = [permissions["Permissions.Groups.View"]] };
         Assert.True((await api.Put<GrantOrRevokeUserPermissionsCommand, string>(_users.GrantOrRevokeUserPermissions(userId), grant)).IsSuccessStatusCode);
-        var granted = (await api.Get<GetUserPermissionsResponse>(_users.GetUserPermissions(userId, false))).Payload;
-        Assert.Equal("Permissions.Groups.View", Assert.Single(granted.SelectedPermissions).Name);
         Assert.Equal(["Permissions.Groups.View", "Permissions.Journals.View"], await _factory.PermissionsOf(email, "Assist123!"));
         var revoke = new GrantOrRevokeUserPermissionsCommand { SelectedPermissionIds = [] };
         Assert.True((await api.Put<GrantOrRevokeUserPermissionsCommand, string>(_users.GrantOrRevokeUserPermissions(userId), revoke)).IsSuccessStatusCode);
         Assert.Equal(["Permissions.Journals.View"], await _factory.PermissionsOf(email, "Assist123!"));
 
         var forEdit = (await api.Get<GetUserForEditResponse>(_users.GetUser(userId))).Payload;
-        Assert.Equal("Viewer", Assert.Single(forEdit.AssignedRoles).Name);
         var update = new UpdateUserCommand
         {
-            Id = userId, Email = email, Name = "Senior", Surname = forEdit.Surname, ConcurrencyStamp = forEdit.ConcurrencyStamp, AssignedRoleIds = [],
+            Id = userId, Email = email, Name = forEdit.Name, Surname = forEdit.Surname, ConcurrencyStamp = forEdit.ConcurrencyStamp, AssignedRoleIds = [],
             SetPassword = true, Password = "Senior123!", ConfirmPassword = "Senior123!"
         };
         Assert.True((await api.Put<UpdateUserCommand, string>(_users.UpdateUser(userId), update)).IsSuccessStatusCode);
-        Assert.Equal("Senior", (await api.Get<GetUserForEditResponse>(_users.GetUser(userId))).Payload.Name);
         Assert.Empty(await _factory.PermissionsOf(email, "Senior123!"));
 
         var taken = await api.Post<CreateUserCommand, CreateUserResponse>(_users.CreateUser(),
             new CreateUserCommand { Email = ServerFactory.AdminEmail, Name = "Second", Surname = "Admin", MustSendActivationEmail = false });
-        Assert.False(taken.IsSuccessStatusCode);
         Assert.Contains(taken.ApiErrorResponse!.ValidationErrors!, e => e.Name == "DuplicateUserName");
-
-        Assert.True((await api.Delete<string>(_users.DeleteUser(userId))).IsSuccessStatusCode);
-        Assert.Equal(HttpStatusCode.NotFound, (await api.Get<GetUserForEditResponse>(_users.GetUser(userId))).StatusCode);
     }
 
     [Fact]

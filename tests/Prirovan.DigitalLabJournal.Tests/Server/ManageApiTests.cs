@@ -8,7 +8,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Prirovan.DigitalLabJournal.Application.Common.Managers;
 using Prirovan.DigitalLabJournal.Application.Common.Models;
 using Prirovan.DigitalLabJournal.Application.Entities.Identity;
-using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.ConfirmEmail;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.LoginWith2fa;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.LoginWithRecoveryCode;
@@ -85,31 +84,11 @@ public sealed class ManageApiTests : IClassFixture<ServerFactory>
         Assert.True(changed.Payload.RequireConfirmedAccount);
         Assert.False((await Login("new@test.local")).IsSuccessStatusCode);
 
-        var query = QueryHelpers.ParseQuery(Regex.Match(ReadMail("new@test.local"), @"account/manage/ConfirmEmailChange(\?\S+)").Groups[1].Value);
+        var query = QueryHelpers.ParseQuery(Regex.Match(_factory.ReadMail("new@test.local"), @"account/manage/ConfirmEmailChange(\?\S+)").Groups[1].Value);
         var confirmed = await _factory.CreateApiService().Post<ConfirmEmailChangeCommand, string>(_manage.ConfirmEmailChange(),
             new ConfirmEmailChangeCommand { UserId = query["userId"]!, Email = query["email"]!, Code = query["code"]! });
         Assert.True(confirmed.IsSuccessStatusCode);
         Assert.True((await Login("new@test.local")).IsSuccessStatusCode);
-    }
-
-    [Fact]
-    public async Task Account_email_is_confirmed_through_the_mailed_link()
-    {
-        await using (var scope = _factory.Services.CreateAsyncScope())
-        {
-            var userManager = scope.ServiceProvider.GetRequiredService<ApplicationUserManager>();
-            var user = new DrasalixUser { UserName = "activate@test.local", Email = "activate@test.local", Name = "New" };
-            await userManager.CreateAsync(user, Password);
-            await userManager.SendActivationEmailForAdminCreatedUserAsync(user, Password);
-        }
-
-        var query = QueryHelpers.ParseQuery(Regex.Match(ReadMail("activate@test.local"), @"account/ConfirmEmail(\?\S+)").Groups[1].Value);
-        var confirmed = await _factory.CreateApiService().Post<ConfirmEmailCommand, string>(_account.ConfirmEmail(),
-            new ConfirmEmailCommand { UserName = query["username"]!, Code = query["code"]! });
-
-        Assert.True(confirmed.IsSuccessStatusCode);
-        await using var check = _factory.Services.CreateAsyncScope();
-        Assert.True((await check.ServiceProvider.GetRequiredService<ApplicationUserManager>().FindByEmailAsync("activate@test.local"))!.EmailConfirmed);
     }
 
     [Fact]
@@ -175,13 +154,6 @@ public sealed class ManageApiTests : IClassFixture<ServerFactory>
 
     private Task<ApiResponseWrapper<LoginResponse>> Login(string email) =>
         _factory.CreateApiService().Post<LoginCommand, LoginResponse>(_account.Login(), new LoginCommand { Email = email, Password = Password });
-
-    /// <summary>The mail's text with its quoted-printable encoding undone.</summary>
-    private string ReadMail(string to)
-    {
-        var mail = Assert.Single(Directory.GetFiles(Path.Combine(_factory.FilesDirectory, "mails")).Select(File.ReadAllText), m => m.Contains($"To: {to}"));
-        return Regex.Replace(mail.Replace("=\r\n", string.Empty), "=([0-9A-F]{2})", m => ((char)Convert.ToByte(m.Groups[1].Value, 16)).ToString());
-    }
 
     /// <summary>RFC 6238: HMAC-SHA1 over the 30-second step, 6 digits, from the base32 shared key.</summary>
     private static string Totp(string sharedKey)

@@ -1,6 +1,7 @@
 using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.Services;
@@ -41,6 +42,13 @@ public sealed class ServerFactory : WebApplicationFactory<Program>
         var payload = accessToken.Split('.')[1].Replace('-', '+').Replace('_', '/');
         payload = payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '=');
         return JsonDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload))).RootElement;
+    }
+
+    /// <summary>The mail's text with its quoted-printable encoding undone.</summary>
+    public string ReadMail(string to)
+    {
+        var mail = Assert.Single(Directory.GetFiles(Path.Combine(FilesDirectory, "mails")).Select(File.ReadAllText), m => m.Contains($"To: {to}"));
+        return Regex.Replace(mail.Replace("=\r\n", string.Empty), "=([0-9A-F]{2})", m => ((char)Convert.ToByte(m.Groups[1].Value, 16)).ToString());
     }
 
     protected override void Dispose(bool disposing)

@@ -78,7 +78,7 @@ public sealed class ChangeEmailCommand : IRequest<Result<ChangeEmailResponse>>
 
             var response = new ChangeEmailResponse
             {
-                RequireConfirmedAccount = true,
+                RequireConfirmedAccount = _userManager.Options.SignIn.RequireConfirmedAccount,
                 DisplayConfirmAccountLink = false,
                 SuccessMessage = _localizer["Confirmation link to change email sent. Please check your email."]
             };
