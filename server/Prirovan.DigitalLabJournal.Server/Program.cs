@@ -1,10 +1,12 @@
 using Prirovan.DigitalLabJournal.Application;
 using Prirovan.DigitalLabJournal.Application.Common.Contracts;
+using Prirovan.DigitalLabJournal.Application.Common.Contracts.Infrastructure.Storage;
 using Prirovan.DigitalLabJournal.CrossCutting;
 using Prirovan.DigitalLabJournal.Server.Endpoints;
 using Prirovan.DigitalLabJournal.Server.Identity;
 using Prirovan.DigitalLabJournal.Server.Persistence;
 using Prirovan.DigitalLabJournal.Server.Services;
+using Prirovan.DigitalLabJournal.Server.Services.Storage;
 using Prirovan.DigitalLabJournal.Server.Web;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -16,6 +18,8 @@ builder.Services.AddIdentityAndTokens(builder.Configuration);
 builder.Services.AddExternalLogin(builder.Configuration);
 builder.Services.AddApiWeb();
 builder.Services.AddScoped<IEmailService, PickupDirectoryEmailService>();
+builder.Services.AddScoped<IStorageFactory, StorageFactory>();
+builder.Services.AddScoped<IStorageProvider, StorageProvider>();
 
 var app = builder.Build();
 

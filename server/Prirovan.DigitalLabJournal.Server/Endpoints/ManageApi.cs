@@ -1,6 +1,7 @@
 using MediatR;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.FileProviders;
+using Prirovan.DigitalLabJournal.Application.Common.Contracts.Infrastructure.Storage;
 using Prirovan.DigitalLabJournal.Application.Common.Models;
 using Prirovan.DigitalLabJournal.Application.Entities.Identity;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.ConfirmEmail;
@@ -20,6 +21,7 @@ using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Queries.Gen
 using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Queries.GetUser;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Queries.GetUserAvatar;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Queries.LoadSharedKeyAndQrCodeUri;
+using Prirovan.DigitalLabJournal.Server.Services.Storage;
 using Prirovan.DigitalLabJournal.Server.Web;
 
 namespace Prirovan.DigitalLabJournal.Server.Endpoints;
@@ -28,8 +30,6 @@ namespace Prirovan.DigitalLabJournal.Server.Endpoints;
 /// and <see cref="CrossCutting.Endpoints.FileUploadEndpoints"/>, and the external login's start.</summary>
 internal static class ManageApi
 {
-    private const string UploadsRequestPath = "/uploads";
-
     public static IEndpointRouteBuilder MapManageApi(this IEndpointRouteBuilder api)
     {
         api.MapPost("account/login-2fa", (LoginWith2FaCommand command, ISender sender) => sender.Send(command).ToHttpResult()).AllowAnonymous();
@@ -60,7 +60,11 @@ internal static class ManageApi
     /// <summary>Serves the uploaded files (folder "Files:UploadPath") under "/uploads".</summary>
     public static WebApplication UseUploadedFiles(this WebApplication app)
     {
-        app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(GetUploadFolder(app.Environment, app.Configuration)), RequestPath = UploadsRequestPath });
+        app.UseStaticFiles(new StaticFileOptions
+        {
+            FileProvider = new PhysicalFileProvider(OnPremisesFileStorageService.GetUploadFolder(app.Environment, app.Configuration)),
+            RequestPath = OnPremisesFileStorageService.RequestPath
+        });
         return app;
     }
 
@@ -78,8 +82,8 @@ internal static class ManageApi
         return Results.Challenge(signInManager.ConfigureExternalAuthenticationProperties(scheme.Name, $"{origin}/account/ExternalLogin"), [scheme.Name]);
     }
 
-    /// <summary>Stores the form's "File" under a new name in the upload folder and answers its URL.</summary>
-    private static async Task<IResult> UploadFile(HttpRequest request, IWebHostEnvironment environment, IConfiguration configuration)
+    /// <summary>Stores the form's "File" where the stored file storage setting says and answers its URL.</summary>
+    private static async Task<IResult> UploadFile(HttpRequest request, IStorageProvider storageProvider)
     {
         var file = request.HasFormContentType ? (await request.ReadFormAsync()).Files["File"] : null;
         if (file is null || file.Length == 0)
@@ -87,20 +91,8 @@ internal static class ManageApi
             return ApiResults.Error(StatusCodes.Status400BadRequest, "A file is required.", [KeyValuePair.Create("File", "A file is required.")]);
         }
 
-        var storedName = $"{Guid.NewGuid():N}{Path.GetExtension(file.FileName)}";
-        await using (var stream = File.Create(Path.Combine(GetUploadFolder(environment, configuration), storedName)))
-        {
-            await file.CopyToAsync(stream);
-        }
-
-        return Result<FileMetaData>.Response.Created(new FileMetaData
-        {
-            ContentType = file.ContentType,
-            FileName = file.FileName,
-            FileUri = $"{request.Scheme}://{request.Host}{request.PathBase}{UploadsRequestPath}/{storedName}"
-        }).ToHttpResult();
+        var storage = await storageProvider.InvokeInstanceAsync();
+        return Result<FileMetaData>.Response.Created(await storage.UploadFile(file, string.Empty, baseUrl: $"{request.Scheme}://{request.Host}{request.PathBase}"))
+            .ToHttpResult();
     }
-
-    private static string GetUploadFolder(IWebHostEnvironment environment, IConfiguration configuration) =>
-        Directory.CreateDirectory(Path.Combine(environment.ContentRootPath, configuration["Files:UploadPath"] ?? "uploads")).FullName;
 }

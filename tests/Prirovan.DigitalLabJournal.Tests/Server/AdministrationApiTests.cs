@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.WebUtilities;
 using Prirovan.DigitalLabJournal.Application.Enums;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.ConfirmEmail;
+using Prirovan.DigitalLabJournal.Application.Common.Models;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
 using Prirovan.DigitalLabJournal.Application.Features.AppSettings.Commands.UpdateSettings.UpdateFileStorageSettings;
 using Prirovan.DigitalLabJournal.Application.Features.AppSettings.Commands.UpdateSettings.UpdateTokenSettings;
@@ -94,23 +95,43 @@ public sealed class AdministrationApiTests : IClassFixture<ServerFactory>
         var stale = await api.Put<UpdateTokenSettingsCommand, UpdateTokenSettingsResponse>(endpoints.UpdateTokenSettings(), update);
         Assert.Equal(HttpStatusCode.BadRequest, stale.StatusCode);
     }
+}
 
+// The stored file storage setting decides where uploads land, so the file storage gets a server of its own.
+public sealed class FileStorageApiTests(Azurite azurite) : IClassFixture<Azurite>
+{
     [Fact]
-    public async Task File_storage_settings_offer_the_on_premises_storage()
+    public async Task Uploads_land_in_the_storage_that_the_settings_name()
     {
-        var api = await _factory.LoginAsAdmin();
+        await using var factory = new ServerFactory { AzureConnectionString = azurite.ConnectionString };
+        var api = await factory.LoginAsAdmin();
         var endpoints = new AppSettingsEndpoints();
         var settings = (await api.Get<GetFileStorageSettingsForEditResponse>(endpoints.GetFileStorageSettings())).Payload;
-        Assert.Equal(StorageTypes.OnPremises, settings.StorageType);
 
-        var update = new UpdateFileStorageSettingsCommand { Id = settings.Id, ConcurrencyStamp = settings.ConcurrencyStamp, StorageType = StorageTypes.OnPremises };
+        var update = new UpdateFileStorageSettingsCommand { Id = settings.Id, ConcurrencyStamp = settings.ConcurrencyStamp, StorageType = StorageTypes.Azure };
         var updated = await api.Put<UpdateFileStorageSettingsCommand, UpdateFileStorageSettingsResponse>(endpoints.UpdateFileStorageSettings(), update);
         Assert.True(updated.IsSuccessStatusCode);
-        Assert.Equal(updated.Payload.ConcurrencyStamp, (await api.Get<GetFileStorageSettingsForEditResponse>(endpoints.GetFileStorageSettings())).Payload.ConcurrencyStamp);
+        Assert.Equal(StorageTypes.Azure, (await api.Get<GetFileStorageSettingsForEditResponse>(endpoints.GetFileStorageSettings())).Payload.StorageType);
+        var blob = await Upload(api);
+        Assert.StartsWith(azurite.BlobEndpoint, blob);
+        Assert.Equal([1, 2, 3], await new HttpClient().GetByteArrayAsync(blob));
 
-        var unsupported = await api.Put<UpdateFileStorageSettingsCommand, UpdateFileStorageSettingsResponse>(endpoints.UpdateFileStorageSettings(),
-            update with { ConcurrencyStamp = updated.Payload.ConcurrencyStamp, StorageType = (StorageTypes)1 });
-        Assert.Contains(unsupported.ApiErrorResponse!.ValidationErrors!, e => e.Name == nameof(UpdateFileStorageSettingsCommand.StorageType));
+        var unknown = await api.Put<UpdateFileStorageSettingsCommand, UpdateFileStorageSettingsResponse>(endpoints.UpdateFileStorageSettings(),
+            update with { ConcurrencyStamp = updated.Payload.ConcurrencyStamp, StorageType = (StorageTypes)2 });
+        Assert.Contains(unknown.ApiErrorResponse!.ValidationErrors!, e => e.Name == nameof(UpdateFileStorageSettingsCommand.StorageType));
+
+        await api.Put<UpdateFileStorageSettingsCommand, UpdateFileStorageSettingsResponse>(endpoints.UpdateFileStorageSettings(),
+            update with { ConcurrencyStamp = updated.Payload.ConcurrencyStamp, StorageType = StorageTypes.OnPremises });
+        var local = await Upload(api);
+        Assert.True(File.Exists(Path.Combine(factory.FilesDirectory, "uploads", local.Split("/uploads/")[1])));
+    }
+
+    private static async Task<string> Upload(ApiService api)
+    {
+        var content = new MultipartFormDataContent { { new ByteArrayContent([1, 2, 3]), "File", "avatar.png" } };
+        var uploaded = await api.PostFormData<MultipartFormDataContent, FileMetaData>(new FileUploadEndpoints().UploadFile(), content);
+        Assert.Equal(HttpStatusCode.Created, uploaded.StatusCode);
+        return uploaded.Payload.FileUri;
     }
 }
 

@@ -21,6 +21,8 @@ public sealed class ServerFactory : WebApplicationFactory<Program>
 
     public TimeSpan? AccessTokenLifetime { get; init; }
 
+    public string? AzureConnectionString { get; init; }
+
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
         builder.UseSetting("ConnectionStrings:DefaultConnection", $"Data Source={_databasePath};Pooling=false");
@@ -31,6 +33,11 @@ public sealed class ServerFactory : WebApplicationFactory<Program>
         if (AccessTokenLifetime is not null)
         {
             builder.UseSetting("Jwt:AccessTokenLifetime", AccessTokenLifetime.Value.ToString());
+        }
+
+        if (AzureConnectionString is not null)
+        {
+            builder.UseSetting("Files:AzureConnectionString", AzureConnectionString);
         }
     }
 
