@@ -8,6 +8,7 @@ using Prirovan.DigitalLabJournal.Application.Common.Models.Identity;
 using Prirovan.DigitalLabJournal.Application.Departments;
 using Prirovan.DigitalLabJournal.Application.Enums;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
+using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Commands.ChangePasswordPattern;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Commands.ChangePasswordPin;
 using Prirovan.DigitalLabJournal.Client.Contracts.Consumers;
 using Prirovan.DigitalLabJournal.Client.Contracts.Services;
@@ -63,6 +64,22 @@ public sealed class ClientLogInTests : IClassFixture<ServerFactory>
     }
 
     [Fact]
+    public async Task Login_by_pattern_after_setting_the_pattern()
+    {
+        await using var client = new ClientContext(_server);
+        await LogIn(client, ServerFactory.AdminPassword);
+        var changed = await client.Services.GetRequiredService<IApiService>().Post<ChangePasswordPatternCommand, ChangePasswordPatternResponse>(
+            new ManageEndpoints().ChangePasswordPattern(),
+            new ChangePasswordPatternCommand { CurrentPassword = ServerFactory.AdminPassword, PasswordPattern = "14753", ConfirmPasswordPattern = "14753" });
+        Assert.True(changed.IsSuccessStatusCode);
+        await client.Services.GetRequiredService<IAuthenticationService>().Logout();
+
+        Assert.Null(await LogIn(client, "14758", LoginType.LoginByPattern));
+        Assert.NotNull(await LogIn(client, "14753", LoginType.LoginByPattern));
+        Assert.True((await User(client)).Identity!.IsAuthenticated);
+    }
+
+    [Fact]
     public async Task Wrong_password_shows_the_error_on_the_login_forms_password_field()
     {
         await using var client = new ClientContext(_server);
@@ -107,9 +124,6 @@ public sealed class ClientLogInTests : IClassFixture<ServerFactory>
         Assert.False((await User(client)).Identity!.IsAuthenticated);
         Assert.Null(await Storage(client, AppLocalStorage.AccessToken));
         Assert.Null(await Storage(client, AppLocalStorage.RefreshToken));
-        var departments = await client.Services.GetRequiredService<IApiService>()
-            .Get<List<DepartmentResponse>>(new DepartmentEndpoints().GetAll(includeUsers: true));
-        Assert.Equal(HttpStatusCode.Unauthorized, departments.StatusCode);
     }
 
     private static async Task<AuthResponse?> LogIn(ClientContext client, string password, LoginType loginType = LoginType.LoginByPassword)

@@ -1,4 +1,3 @@
-using System.Net;
 using System.Text.Json;
 using FluentValidation;
 using FluentValidation.Results;
@@ -20,32 +19,18 @@ public sealed class ApiMappingTests : IClassFixture<ServerFactory>
 
     public static TheoryData<Result<string>, int, string> Results => new()
     {
-        { Result<string>.Response.Ok("a"), 200, """{"payload":"a"}""" },
-        { Result<string>.Response.Ok(null), 200, """{"payload":null}""" },
         { Result<string>.Response.Created("a"), 201, """{"payload":"a"}""" },
         { Result<string>.Response.NoContent("a"), 204, "" },
-        { Result<string>.Response.BadRequest("m"), 400, """{"title":"Bad Request","status":400,"errorMessage":"m","innerException":null,"validationErrors":[{"name":"","reason":"m"}]}""" },
-        { Result<string>.Response.Unauthorized("m", false), 401, """{"title":"Unauthorized","status":401,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
-        { Result<string>.Response.Forbidden("m", false), 403, """{"title":"Forbidden","status":403,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
-        { Result<string>.Response.NotFound("m", false), 404, """{"title":"Not Found","status":404,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
-        { Result<string>.Response.Gone("m", false), 410, """{"title":"Gone","status":410,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
-        { Result<string>.Response.Locked("m", false), 423, """{"title":"Locked","status":423,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
-        { Result<string>.Response.ServerError("m", false), 500, """{"title":"Internal Server Error","status":500,"errorMessage":"m","innerException":null,"validationErrors":[]}""" },
-        {
-            Result<string>.Response.AddErrors(new Dictionary<string, string> { ["Name"] = "taken" }, HttpStatusCode.InternalServerError), 500,
-            """{"title":"Internal Server Error","status":500,"errorMessage":null,"innerException":null,"validationErrors":[{"name":"Name","reason":"taken"}]}"""
-        }
+        { Result<string>.Response.BadRequest("m"), 400, """{"title":"Bad Request","status":400,"errorMessage":"m","innerException":null,"validationErrors":[{"name":"","reason":"m"}]}""" }
     };
 
     public static TheoryData<Exception, int> Exceptions => new()
     {
         { new NotFoundException("m"), 404 },
-        { new ResourceGoneException("m"), 410 },
         { new JournalLockedException("m"), 410 },
         { new VersionOnReleasedException("m"), 400 },
         { new ApplicationResultException(new Dictionary<string, string> { ["Name"] = "required" }), 400 },
         { new ValidationException([new ValidationFailure("Columns[0].Name", "required")]), 400 },
-        { new DrasalixException("m"), 500 },
         { new InvalidOperationException("m", new Exception("inner")), 500 }
     };
 

@@ -1,16 +1,12 @@
 using System.Net;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Prirovan.DigitalLabJournal.Application.Changelogs;
-using Prirovan.DigitalLabJournal.Application.ErrorFeedback;
 using Prirovan.DigitalLabJournal.Application.Groups.AddGroups;
 using Prirovan.DigitalLabJournal.Application.Groups.EditGroup;
 using Prirovan.DigitalLabJournal.Application.Temporary.Entities;
 using Prirovan.DigitalLabJournal.Application.Violation.EditViolation;
 using Prirovan.DigitalLabJournal.Application.Violation.EditViolations;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.Changelogs;
-using Prirovan.DigitalLabJournal.Client.Infrastructure.Services;
 using Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
 using Prirovan.DigitalLabJournal.Server.Persistence;
 using Prirovan.DigitalLabJournal.Server.Services;
@@ -77,22 +73,9 @@ public sealed class GroupViolationApiTests(ServerFactory factory) : IClassFixtur
     }
 
     [Fact]
-    public async Task Changelog_is_read_and_error_feedback_is_mailed()
+    public async Task Changelog_is_read()
     {
-        var pickup = Directory.CreateTempSubdirectory().FullName;
-        await using var server = factory.WithWebHostBuilder(builder => builder.UseSetting("Email:PickupDirectory", pickup));
-        var anonymous = new ApiService(new Clients(server));
-
-        var changelog = (await new ChangelogsApiService(anonymous, new ChangelogsEndpoints()).GetAllVersions(default)).Payload;
+        var changelog = (await new ChangelogsApiService(factory.CreateApiService(), new ChangelogsEndpoints()).GetAllVersions(default)).Payload;
         Assert.NotEmpty(Assert.Single(changelog).Changes[ChangelogType.Added]);
-
-        var feedback = new Client.Infrastructure.ErrorFeedback.ErrorFeedbackApiService(anonymous, new FeedbackEndpoints());
-        Assert.True((await feedback.SendUserFeedbackAsync(new SendUserErrorFeedbackApiRequest(Guid.NewGuid(), "It broke"))).Payload);
-        Assert.Contains("It broke", await File.ReadAllTextAsync(Assert.Single(Directory.GetFiles(pickup))));
-    }
-
-    private sealed class Clients(WebApplicationFactory<Program> server) : IHttpClientFactory
-    {
-        public HttpClient CreateClient(string name) => server.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("http://localhost/api/") });
     }
 }

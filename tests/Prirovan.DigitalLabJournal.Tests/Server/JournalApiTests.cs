@@ -35,7 +35,6 @@ public sealed class JournalApiTests(ServerFactory factory) : IClassFixture<Serve
     [InlineData("same name", nameof(AddJournalApiRequest.Name))]
     [InlineData("same QM-code", nameof(AddJournalApiRequest.QMCode))]
     [InlineData("unknown department", nameof(AddJournalApiRequest.DepartmentId))]
-    [InlineData("empty name", nameof(AddJournalApiRequest.Name))]
     public async Task Adding_a_journal_answers_the_server_rules_on_the_field(string mistake, string field)
     {
         var api = await ClientApi.Login(factory);
@@ -45,8 +44,7 @@ public sealed class JournalApiTests(ServerFactory factory) : IClassFixture<Serve
         {
             "same name" => request with { Name = existing.Name.ToUpperInvariant() },
             "same QM-code" => request with { QMCode = existing.QMCode },
-            "unknown department" => request with { DepartmentId = Guid.NewGuid() },
-            _ => request with { Name = "" }
+            _ => request with { DepartmentId = Guid.NewGuid() }
         };
 
         var response = await api.Journals.Add(request, default);

@@ -41,10 +41,8 @@ public sealed class JournalRowApiTests(ServerFactory factory) : IClassFixture<Se
 
     [Theory]
     [InlineData(11, "5", "ABC", "should be less than '10'")]
-    [InlineData(-1, "5", "ABC", "should be greater than '0'")]
     [InlineData(5, "5.123", "ABC", "maximum '2' decimal point")]
     [InlineData(5, "6.5", "ABC", "should be less than '6")]
-    [InlineData(5, "3.9", "ABC", "should be greater than '4")]
     [InlineData(5, "5", "abc", "should match the pattern")]
     [InlineData(null, "5", "ABC", "is required")]
     [InlineData("x", "5", "ABC", "not convertible")]

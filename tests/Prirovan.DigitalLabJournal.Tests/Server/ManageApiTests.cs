@@ -22,6 +22,8 @@ using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Queries.Gen
 using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Queries.GetUser;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Queries.GetUserAvatar;
 using Prirovan.DigitalLabJournal.Application.Features.Account.Manage.Queries.LoadSharedKeyAndQrCodeUri;
+using Prirovan.DigitalLabJournal.Client.Consumers;
+using Prirovan.DigitalLabJournal.Client.Features.Identity.Manage.Commands.ChangePassword;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.Services;
 using Prirovan.DigitalLabJournal.CrossCutting;
 using Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
@@ -53,6 +55,20 @@ public sealed class ManageApiTests : IClassFixture<ServerFactory>
         Assert.True(updated.IsSuccessStatusCode);
         var user = (await api.Get<GetCurrentUserForEditResponse>(_manage.GetUser())).Payload;
         Assert.Equal(("Marie", "Curie", "+33 1 23"), (user.Name, user.Surname, user.PhoneNumber));
+    }
+
+    [Fact]
+    public async Task Own_password_is_changed_only_with_the_current_password()
+    {
+        var manage = new ManageClient(_factory.CreateApiService(await CreateUserAndLogin("password@test.local")), _manage);
+
+        var wrong = await manage.ChangePassword(new ChangePasswordCommand { OldPassword = "Wrong0!x", NewPassword = "Changed0!", ConfirmNewPassword = "Changed0!" });
+        Assert.Equal(HttpStatusCode.BadRequest, wrong.StatusCode);
+        Assert.True((await manage.ChangePassword(new ChangePasswordCommand { OldPassword = Password, NewPassword = "Changed0!", ConfirmNewPassword = "Changed0!" })).IsSuccessStatusCode);
+
+        Assert.False((await Login("password@test.local")).IsSuccessStatusCode);
+        var login = await _factory.CreateApiService().Post<LoginCommand, LoginResponse>(_account.Login(), new LoginCommand { Email = "password@test.local", Password = "Changed0!" });
+        Assert.True(login.IsSuccessStatusCode);
     }
 
     [Fact]
