@@ -1,8 +1,6 @@
 using Azure.Storage.Blobs;
 using Azure.Storage.Blobs.Models;
-using Prirovan.DigitalLabJournal.Application.Common.Contracts.Infrastructure.Storage;
 using Prirovan.DigitalLabJournal.Application.Common.Models;
-using Prirovan.DigitalLabJournal.CrossCutting.Enums;
 
 namespace Prirovan.DigitalLabJournal.Server.Services.Storage;
 
@@ -10,9 +8,9 @@ namespace Prirovan.DigitalLabJournal.Server.Services.Storage;
 /// Stores files as blobs in the container "Files:AzureContainer" of the storage account "Files:AzureConnectionString", created on first
 /// use with public read access to its blobs, so that a blob's URL is readable by the browser.
 /// </summary>
-internal sealed class AzureFileStorageService(IConfiguration configuration) : IFileStorageService
+internal sealed class AzureFileStorageService(IConfiguration configuration) : FileStorageService
 {
-    public async Task<FileMetaData> UploadFile(IFormFile formFile, string relativePath, bool fileRenameAllowed = false, string baseUrl = null!,
+    public override async Task<FileMetaData> UploadFile(IFormFile formFile, string relativePath, bool fileRenameAllowed = false, string baseUrl = null!,
         CancellationToken cancellationToken = default)
     {
         var container = await GetContainerAsync(cancellationToken);
@@ -25,32 +23,18 @@ internal sealed class AzureFileStorageService(IConfiguration configuration) : IF
         return new FileMetaData { ContentType = formFile.ContentType, FileName = formFile.FileName, FileUri = blob.Uri.ToString() };
     }
 
-    public async Task<List<FileMetaData>> UploadMultipleFiles(IList<IFormFile> formFiles, string relativePath, bool fileRenameAllowed = false,
-        int defaultFileIndex = 0, string baseUrl = null!, CancellationToken cancellationToken = default)
-    {
-        var uploaded = new List<FileMetaData>();
-        foreach (var formFile in formFiles)
-        {
-            uploaded.Add(await UploadFile(formFile, relativePath, fileRenameAllowed, baseUrl, cancellationToken));
-        }
-
-        return uploaded;
-    }
-
-    public async Task<FileMetaData> EditFile(IFormFile formFile, string relativePath, string oldFileUri, string rootFolderName = null!,
+    public override async Task<FileMetaData> EditFile(IFormFile formFile, string relativePath, string oldFileUri, string rootFolderName = null!,
         CancellationToken cancellationToken = default)
     {
         await DeleteFileIfExists(oldFileUri, rootFolderName);
         return await UploadFile(formFile, relativePath, cancellationToken: cancellationToken);
     }
 
-    public async Task DeleteFileIfExists(string fileUri, string rootFolderName = null!)
+    public override async Task DeleteFileIfExists(string fileUri, string rootFolderName = null!)
     {
         var container = await GetContainerAsync(CancellationToken.None);
         await container.GetBlobClient(new BlobUriBuilder(new Uri(fileUri)).BlobName).DeleteIfExistsAsync();
     }
-
-    public FileStatus GetFileState(IFormFile formFile, string oldUrl) => throw new NotSupportedException("FileStatus has no states to report.");
 
     private async Task<BlobContainerClient> GetContainerAsync(CancellationToken cancellationToken)
     {
