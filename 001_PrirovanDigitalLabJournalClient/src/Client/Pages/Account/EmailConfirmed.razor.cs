@@ -14,7 +14,7 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account
 {
     [Route("/account/EmailConfirmed")]
     [Layout(typeof(Layouts.AccountLayout))]
-    public class EmailConfirmed : ComponentBase
+    public class EmailConfirmed : ComponentBase, IDisposable
     {
         [Inject] private IStringLocalizer<EmailConfirmed> _localizer { get; set; }
         [Inject] private NavigationHistory _navigationHistory { get; set; }
@@ -25,7 +25,7 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account
         [Inject] private ClientNavigationUrls _clientUrls { get; set; }
         [Inject] private IAppStateManager _appStateManager { get; set; }
         [Parameter] public string ReturnUrl { get; set; }
-        private static System.Timers.Timer _timer;
+        private System.Timers.Timer _timer;
         private int _redirectCounterInSecond = 4;
         private string _userName;
         private string _password;
@@ -105,6 +105,11 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account
                 RedirectToLogin();
             }
             InvokeAsync(StateHasChanged);
+        }
+
+        public void Dispose()
+        {
+            _timer?.Dispose();
         }
     }
 }
