@@ -196,7 +196,7 @@ public class VersionsPage : CancelableComponent
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
-        if (!_isInitialized)
+        if (!_isInitialized || _journal == null)
         {
             return;
         }
