@@ -53,6 +53,10 @@ public partial class DataTypeInput : CancelableComponent
         {
             _selectedDataType = _dataTypes.FirstOrDefault(dataType => dataType.Id == Value);
         }
+        else
+        {
+            _selectedDataType = null;
+        }
     }
 
     private async Task UpdateValue(DataTypeResponse? newDataType)
