@@ -183,6 +183,12 @@ public class DateOnlyInput : ComponentBase
         _innerValue = Value?.DateTime;
     }
 
+    protected override void OnParametersSet()
+    {
+        base.OnParametersSet();
+        _innerValue = Value?.DateTime;
+    }
+
     public void SetInnerValue(DateTime? dateTime)
     {
         InnerValue = dateTime;
