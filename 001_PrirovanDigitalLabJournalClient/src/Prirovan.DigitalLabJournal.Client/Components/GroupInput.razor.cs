@@ -113,7 +113,7 @@ public class GroupInput : CancelableComponent
         }
         else if (!string.IsNullOrWhiteSpace(Name))
         {
-            Group = _groups.FirstOrDefault(group => group.Name.Contains(Name));
+            Group = _groups.FirstOrDefault(group => group.Name == Name);
         }
     }
 
