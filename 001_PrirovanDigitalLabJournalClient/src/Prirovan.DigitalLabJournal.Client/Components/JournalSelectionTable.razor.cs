@@ -213,6 +213,8 @@ public class JournalSelectionTable : ComponentBase
 
     private async Task ToggleJournalSelection(JournalResponse journalResponse)
     {
+        SelectedJournals = new List<JournalResponse>(SelectedJournals);
+
         if (SelectedJournals.Contains(journalResponse))
         {
             SelectedJournals.Remove(journalResponse);
