@@ -169,7 +169,7 @@ public class RecoveryCodesDialog : ComponentBase
         var response = await _manageClient.GetUser();
         if (!response.IsSuccessStatusCode)
         {
-            RecoveryCodes = Array.Empty<string>();
+            RecoveryCodes ??= Array.Empty<string>();
             _snackbarApiExceptionProvider.ShowErrors(response.ApiErrorResponse);
         }
     }
