@@ -166,8 +166,13 @@ public class DrasalixForm<T> : ComponentBase, IDisposable where T : new()
     public void ResetForm()
     {
         FormModel = new T();
-        _editContext = new EditContext(FormModel);
         _messageStore.Clear();
+        _editContext.OnFieldChanged -= OnFieldChangedHandler;
+        _editContext.OnValidationRequested -= OnValidationRequestedHandler;
+        _editContext = new EditContext(FormModel);
+        _editContext.OnFieldChanged += OnFieldChangedHandler;
+        _editContext.OnValidationRequested += OnValidationRequestedHandler;
+        _messageStore = new ValidationMessageStore(_editContext);
     }
 
     void IDisposable.Dispose()
