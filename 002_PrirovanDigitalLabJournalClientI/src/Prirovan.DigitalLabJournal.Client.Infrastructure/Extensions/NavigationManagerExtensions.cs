@@ -25,8 +25,14 @@ public static class NavigationManagerExtensions
         var query = QueryHelpers.ParseQuery(navigationManager.ToAbsoluteUri(navigationManager.Uri).Query);
         if (query.TryGetValue(key, out var queryValue))
         {
-            value = (T)Convert.ChangeType(queryValue.ToString(), typeof(T), CultureInfo.InvariantCulture);
-            return true;
+            try
+            {
+                value = (T)Convert.ChangeType(queryValue.ToString(), typeof(T), CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch (Exception ex) when (ex is FormatException or InvalidCastException or OverflowException)
+            {
+            }
         }
 
         value = default!;
