@@ -261,11 +261,10 @@ namespace Prirovan.DigitalLabJournal.Application.JournalRows.AddJournalRow
 
                 if (column.ColumnPrimitiveDataType == PrimitiveDataType.Decimal)
                 {
-                    if (column.MaxDecimalPlaces != null)
                     {
                         var requestedValue = this._decimalConvertor.ConvertToDecimal(requestedColumn.Value);
                         var decimalPlaces = requestedValue.GetDecimalPlaces();
-                        if (decimalPlaces > column.MaxDecimalPlaces)
+                        if (column.MaxDecimalPlaces != null && decimalPlaces > column.MaxDecimalPlaces)
                         {
                             context.AddFailure(nameof(AddJournalRowApiRequest.Values), _localizer["'{0}' should have maximum '{2}' decimal point.", requestedColumn.Value, column.Name, column.MaxDecimalPlaces]);
                             continue;

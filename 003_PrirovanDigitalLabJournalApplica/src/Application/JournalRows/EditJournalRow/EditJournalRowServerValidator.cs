@@ -167,12 +167,11 @@ public class EditJournalRowServerValidator : EditJournalRowBasicValidator, IServ
             //Check Decimal Value.
             if (column.ColumnPrimitiveDataType == CrossCutting.Enums.PrimitiveDataType.Decimal)
             {
-                if (column.MaxDecimalPlaces != null)
                 {
                     var decimalValue = _decimalConvertor.ConvertToDecimal(columnData.Value);
                     var decimalPlaces = decimalValue.GetDecimalPlaces();
                     
-                    if (decimalPlaces > column.MaxDecimalPlaces)
+                    if (column.MaxDecimalPlaces != null && decimalPlaces > column.MaxDecimalPlaces)
                     {
                         context.AddFailure(nameof(EditJournalRowApiRequest.Values), _localizer["'{0}' should have maximum '{2}' decimal point.", columnData.Value, column.Name, column.MaxDecimalPlaces]);
                         continue;
