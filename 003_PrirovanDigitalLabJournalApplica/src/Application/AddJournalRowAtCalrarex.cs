@@ -119,7 +119,7 @@ namespace Prirovan.DigitalLabJournal.Application.JournalRows.AddJournalRow
         private bool GetAndCheckJournalIsLocked(Guid id)
         {
             this._journal =  this._journalServiceLocator.JournalRepository.Get(id);
-            return _journal.IsLocked;
+            return _journal?.IsLocked == true;
         }
 
         private bool GetAndCheckJournalHasLatestVersion(Guid id)

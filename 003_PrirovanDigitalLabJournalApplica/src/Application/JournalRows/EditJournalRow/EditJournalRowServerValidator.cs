@@ -29,7 +29,7 @@ public class EditJournalRowServerValidator : EditJournalRowBasicValidator, IServ
     private bool GetAndCheckJournalIsLocked(Guid id)
     {
         _journal = _journalServiceLocator.JournalRepository.Get(id);
-        return _journal.IsLocked;
+        return _journal == null || _journal.IsLocked;
     }
 
     private bool GetAndCheckJournalHasLatestVersion(Guid id)
