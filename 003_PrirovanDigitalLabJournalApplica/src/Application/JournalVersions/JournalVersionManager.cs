@@ -242,6 +242,11 @@ internal sealed class JournalVersionManager
     {
         var journalVersion = _serviceLocator.JournalVersionRepository.GetVersion(updateJournalVersionRequest.JournalId, updateJournalVersionRequest.VersionId);
 
+        if (journalVersion is null)
+        {
+            return NotFound(_localizer["Journal with ID '{0}' does not have version with ID '{1}'.", updateJournalVersionRequest.JournalId, updateJournalVersionRequest.VersionId], false);
+        }
+
         var versionDbObj = _mapper.MapEdit(journalVersion, _serviceLocator.JournalColumnRepository, _serviceLocator.ExpectedValueRangeRepository, updateJournalVersionRequest);
 
         var updatedVersionDbObj = _serviceLocator.JournalVersionRepository.Edit(versionDbObj);
