@@ -54,10 +54,14 @@ public sealed class JournalVersionMapper
     {
         var data = new AddJournalVersionApiRequest { JournalId = journalId };
 
-        if (version is null && stringDataType is not null)
+        if (version is null)
         {
-            var defaultStringColumn = GetDefaultStringColumn(stringDataType.Id.Value);
-            data.Columns.Add(defaultStringColumn);
+            if (stringDataType is not null)
+            {
+                var defaultStringColumn = GetDefaultStringColumn(stringDataType.Id.Value);
+                data.Columns.Add(defaultStringColumn);
+            }
+
             return data;
         }
 
