@@ -49,6 +49,7 @@ public sealed class ChangelogManager
                     ReleaseDate = match.Groups[2].Success ? DateTimeOffset.Parse(match.Groups[2].Value) : null
                 };
                 versions.Add(currentVersion);
+                currentChangeType = null;
             }
             else if (line.StartsWith("### ") && currentVersion != null)
             {
