@@ -46,11 +46,11 @@ public sealed class ForgetPasswordCommand : IRequest<Result<ForgetPasswordRespon
                 });
             }
 
-            var code = await _userManager.SendResetPasswordAsync(user);
+            await _userManager.SendResetPasswordAsync(user);
 
             var response = new ForgetPasswordResponse
             {
-                Code = code,
+                Code = null,
                 DisplayConfirmPasswordLink = true,
                 SuccessMessage = _localizer["Password reset link was sent. Please check your email."],
             };
