@@ -38,11 +38,17 @@ public sealed class LoginWithRecoveryCodeCommand : IRequest<Result<LoginWithReco
                 return Result<LoginWithRecoveryCodeResponse>.Response.NotFound(_localizer["Unable to load user."]);
             }
 
+            if (await _userManager.IsLockedOutAsync(user))
+            {
+                return Result<LoginWithRecoveryCodeResponse>.Response.BadRequest(_localizer["User account locked out."]);
+            }
+
             var recoveryCode = request.RecoveryCode.Replace(" ", string.Empty);
 
             var redeem = await _userManager.RedeemTwoFactorRecoveryCodeAsync(user, recoveryCode);
             if (redeem.Succeeded)
             {
+                await _userManager.ResetAccessFailedCountAsync(user);
                 (string accessToken, string refreshToken) = await _authService.GenerateAccessAndRefreshTokens(
                     user,
                     true);
@@ -61,6 +67,7 @@ public sealed class LoginWithRecoveryCodeCommand : IRequest<Result<LoginWithReco
                 return Result<LoginWithRecoveryCodeResponse>.Response.Ok(response);
             }
 
+            await _userManager.AccessFailedAsync(user);
             return Result<LoginWithRecoveryCodeResponse>.Response.BadRequest(_localizer["Invalid recovery code entered."]);
         }
     }
