@@ -61,7 +61,11 @@ public sealed class RegisterExternalLoginCommand : IRequest<Result<LoginResponse
             }
 
             var loginInfo = new UserLoginInfo(providerKey.Issuer, providerKey.Value, providerKey.Issuer);
-            var user = await _userManager.FindByLoginAsync(loginInfo.LoginProvider, loginInfo.ProviderKey) ?? await _userManager.FindByEmailAsync(email);
+            var user = await _userManager.FindByLoginAsync(loginInfo.LoginProvider, loginInfo.ProviderKey);
+            if (user == null && await _userManager.FindByEmailAsync(email) != null)
+            {
+                return Result<LoginResponse>.Response.BadRequest(_localizer["An account with this email address already exists."]);
+            }
             if (user == null)
             {
                 user = new DrasalixUser
