@@ -15,6 +15,7 @@ public sealed class ChangePasswordPinCommandValidator : AbstractValidator<Change
                     context.AddFailure("CurrentPassword", failureMessage);
                     return;
                 }
+            });
 
                 RuleFor(v => v.CurrentPassword)
                     .Cascade(CascadeMode.Stop)
@@ -27,9 +28,11 @@ public sealed class ChangePasswordPinCommandValidator : AbstractValidator<Change
                     .MinimumLength(4).WithMessage(localizer["Current Pin code must be at least 4 characters."])
                     .MaximumLength(10).WithMessage(localizer["Current Pin code must not exceed 10 characters."])
                     .Must(o => int.TryParse(o, out _)).WithMessage(localizer["Current Pin code must be number."])
-                    .When(v => !string.IsNullOrWhiteSpace(v.CurrentPasswordPin))
+                    .When(v => !string.IsNullOrWhiteSpace(v.CurrentPassword) && !string.IsNullOrWhiteSpace(v.CurrentPasswordPin))
                     .DependentRules(() =>
                     {
+                        RuleFor(v => v).Custom((changePasswordPinCommand, context) =>
+                        {
                         if (string.IsNullOrWhiteSpace(changePasswordPinCommand.CurrentPasswordPin) ||
                             string.IsNullOrWhiteSpace(changePasswordPinCommand.PasswordPin) ||
                             !changePasswordPinCommand.CurrentPasswordPin.Equals(changePasswordPinCommand.PasswordPin))
@@ -39,8 +42,8 @@ public sealed class ChangePasswordPinCommandValidator : AbstractValidator<Change
 
                         var failureMessage = localizer["Current PIN code and new PIN code cannot be same"];
                         context.AddFailure("PasswordPin", failureMessage);
+                        });
                     });
-            });
 
         RuleFor(v => v.PasswordPin)
             .Cascade(CascadeMode.Stop)
