@@ -84,7 +84,16 @@ internal sealed class UpdateUserCommandHandler : IRequestHandler<UpdateUserComma
         if (result.Succeeded && request.SetPassword)
         {
             var password = request.SetRandomPassword ? _passwordGenerator.GenerateRandomPassword() : request.Password!;
-            result = await _userManager.RemovePasswordAsync(user);
+            foreach (var validator in _userManager.PasswordValidators)
+            {
+                result = await validator.ValidateAsync(_userManager, user, password);
+                if (!result.Succeeded)
+                {
+                    break;
+                }
+            }
+
+            result = result.Succeeded ? await _userManager.RemovePasswordAsync(user) : result;
             result = result.Succeeded ? await _userManager.AddPasswordAsync(user, password) : result;
 
             if (result.Succeeded && request.MustSendActivationEmail)
