@@ -18,11 +18,11 @@ public sealed record JournalRowResponse
     {
         var dictionary = Values.ToDictionary(elem => elem.ColumnName, elem => elem.Value);
 
-        dictionary.Add("Id", Id);
-        dictionary.Add("Editable", Editable);
-        dictionary.Add(nameof(CreatedOn), CreatedOn);
-        dictionary.Add(nameof(CreatedById), CreatedById);
-        dictionary.Add("CreatedByName", AggregatedData.CreatedByName);
+        dictionary["Id"] = Id;
+        dictionary["Editable"] = Editable;
+        dictionary[nameof(CreatedOn)] = CreatedOn;
+        dictionary[nameof(CreatedById)] = CreatedById;
+        dictionary["CreatedByName"] = AggregatedData.CreatedByName;
 
         return dictionary;
     }
