@@ -1,3 +1,4 @@
+using Prirovan.DigitalLabJournal.Application.Common.Managers;
 using Prirovan.DigitalLabJournal.Application.JournalRows;
 using Prirovan.DigitalLabJournal.Application.JournalRows.AddJournalRow;
 using Prirovan.DigitalLabJournal.Application.JournalRows.EditJournalRow;
@@ -14,8 +15,10 @@ internal static class JournalRowApi
     {
         api.MapGet(Rows, (Guid versionId, DateTimeOffset? createdAfter, JournalRowsManager manager) =>
             manager.GetVersionRows(versionId, createdAfter).ToHttpResult()).RequireAuthorization("Permissions.Rows.View");
-        api.MapGet($"{Rows}/last", (Guid versionId, JournalRowsManager manager) => manager.GetLastInsertedRow(versionId).ToHttpResult());
-        api.MapGet($"{Rows}/{{rowId:guid}}", (Guid rowId, JournalRowsManager manager) => manager.GetRow(rowId).ToHttpResult());
+        api.MapGet($"{Rows}/last", (Guid versionId, JournalRowsManager manager) => manager.GetLastInsertedRow(versionId).ToHttpResult())
+            .RequireAuthorization(policy => policy.RequireClaim(ApplicationUserManager.PermissionsClaimType, "Permissions.Rows.View", "Permissions.Rows.Create"));
+        api.MapGet($"{Rows}/{{rowId:guid}}", (Guid rowId, JournalRowsManager manager) => manager.GetRow(rowId).ToHttpResult())
+            .RequireAuthorization(policy => policy.RequireClaim(ApplicationUserManager.PermissionsClaimType, "Permissions.Rows.View", "Permissions.Rows.Edit"));
         api.MapPost(Rows, (AddJournalRowApiRequest request, JournalRowsManager manager) => manager.AddRow(request).ToHttpResult())
             .RequireAuthorization("Permissions.Rows.Create");
         api.MapPut($"{Rows}/{{rowId:guid}}", (EditJournalRowApiRequest request, JournalRowsManager manager) => manager.EditRow(request).ToHttpResult())
