@@ -30,6 +30,7 @@ internal sealed class DatabaseSeeder(
             return;
         }
 
+        await using var transaction = await db.Database.BeginTransactionAsync();
         var permissions = permissionHelper.GetPermissions().Concat(permissionHelper.GetHostTenantPermissions()).Distinct().ToList();
         db.ApplicationPermissions.AddRange(permissions.Select(name => new DrasalixPermission { Id = Guid.NewGuid(), Name = name }));
 
@@ -59,6 +60,7 @@ internal sealed class DatabaseSeeder(
         };
         Check(await userManager.CreateAsync(administrator, configuration["Seed:AdminPassword"]!));
         Check(await userManager.AddToRoleAsync(administrator, AdministratorRoleName));
+        await transaction.CommitAsync();
     }
 
     private static DataType SystemDataType(string name, PrimitiveDataType primitiveDataType, TextAlign textAlign) =>
