@@ -26,8 +26,9 @@ internal sealed class AzureFileStorageService(IConfiguration configuration) : Fi
     public override async Task<FileMetaData> EditFile(IFormFile formFile, string relativePath, string oldFileUri, string rootFolderName = null!,
         CancellationToken cancellationToken = default)
     {
+        var uploaded = await UploadFile(formFile, relativePath, cancellationToken: cancellationToken);
         await DeleteFileIfExists(oldFileUri, rootFolderName);
-        return await UploadFile(formFile, relativePath, cancellationToken: cancellationToken);
+        return uploaded;
     }
 
     public override async Task DeleteFileIfExists(string fileUri, string rootFolderName = null!)
