@@ -24,8 +24,9 @@ internal sealed class OnPremisesFileStorageService(IWebHostEnvironment environme
     public override async Task<FileMetaData> EditFile(IFormFile formFile, string relativePath, string oldFileUri, string rootFolderName = null!,
         CancellationToken cancellationToken = default)
     {
+        var metaData = await UploadFile(formFile, relativePath, baseUrl: oldFileUri.Split($"{RequestPath}/", 2)[0], cancellationToken: cancellationToken);
         await DeleteFileIfExists(oldFileUri, rootFolderName);
-        return await UploadFile(formFile, relativePath, baseUrl: oldFileUri.Split($"{RequestPath}/", 2)[0], cancellationToken: cancellationToken);
+        return metaData;
     }
 
     public override Task DeleteFileIfExists(string fileUri, string rootFolderName = null!)
