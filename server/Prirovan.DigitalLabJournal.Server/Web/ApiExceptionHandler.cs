@@ -20,13 +20,14 @@ public sealed class ApiExceptionHandler(ILogger<ApiExceptionHandler> logger) : I
             _ => (StatusCodes.Status500InternalServerError, (List<KeyValuePair<string, string>>?)null)
         };
 
-        if (status == StatusCodes.Status500InternalServerError)
+        var isServerError = status == StatusCodes.Status500InternalServerError;
+        if (isServerError)
         {
             logger.LogError(exception, "Unhandled exception on {Path}", httpContext.Request.Path);
         }
 
-        var message = errors is { Count: > 0 } ? null : exception.Message;
-        await ApiResults.Error(status, message, errors, exception.InnerException?.Message).ExecuteAsync(httpContext);
+        var message = errors is { Count: > 0 } ? null : isServerError ? "An unexpected error occurred." : exception.Message;
+        await ApiResults.Error(status, message, errors, isServerError ? null : exception.InnerException?.Message).ExecuteAsync(httpContext);
         return true;
     }
 }

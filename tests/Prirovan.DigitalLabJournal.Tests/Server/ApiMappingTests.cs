@@ -63,8 +63,9 @@ public sealed class ApiMappingTests : IClassFixture<ServerFactory>
         }
         else
         {
-            Assert.Equal(exception.Message, error.GetProperty("errorMessage").GetString());
-            Assert.Equal(exception.InnerException?.Message, error.GetProperty("innerException").GetString());
+            var serverError = status == StatusCodes.Status500InternalServerError;
+            Assert.Equal(serverError ? "An unexpected error occurred." : exception.Message, error.GetProperty("errorMessage").GetString());
+            Assert.Equal(serverError ? null : exception.InnerException?.Message, error.GetProperty("innerException").GetString());
         }
     }
 
