@@ -175,6 +175,9 @@ public sealed class UserAdministrationApiTests : IClassFixture<ServerFactory>
         var user = await _factory.Login(email, "Assist123!");
         Assert.True((await user.Get<object>(new JournalEndpoints().GetAll(null, null, null))).IsSuccessStatusCode);
         Assert.Equal(HttpStatusCode.Forbidden, (await user.Get<GetRolesResponse>(_roles.GetRoles())).StatusCode);
+        var rows = new JournalRowEndpoints();
+        Assert.Equal(HttpStatusCode.Forbidden, (await user.Get<object>(rows.GetLastInsertedRow(Guid.NewGuid(), Guid.NewGuid()))).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await user.Get<object>(rows.Get(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid()))).StatusCode);
 
         var userId = created.Payload.Id;
         var grant = new GrantOrRevokeUserPermissionsCommand { SelectedPermissionIds = [permissions["Permissions.Groups.View"]] };
@@ -191,6 +194,10 @@ public sealed class UserAdministrationApiTests : IClassFixture<ServerFactory>
             SetPassword = true, Password = "Senior123!", ConfirmPassword = "Senior123!"
         };
         Assert.True((await api.Put<UpdateUserCommand, string>(_users.UpdateUser(userId), update)).IsSuccessStatusCode);
+        Assert.Empty(await _factory.PermissionsOf(email, "Senior123!"));
+        var stamp = (await api.Get<GetUserForEditResponse>(_users.GetUser(userId))).Payload.ConcurrencyStamp;
+        var weak = update with { ConcurrencyStamp = stamp, Password = "simple", ConfirmPassword = "simple" };
+        Assert.False((await api.Put<UpdateUserCommand, string>(_users.UpdateUser(userId), weak)).IsSuccessStatusCode);
         Assert.Empty(await _factory.PermissionsOf(email, "Senior123!"));
 
         var taken = await api.Post<CreateUserCommand, CreateUserResponse>(_users.CreateUser(),

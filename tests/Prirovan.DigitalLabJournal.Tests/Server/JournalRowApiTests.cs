@@ -63,6 +63,19 @@ public sealed class JournalRowApiTests(ServerFactory factory) : IClassFixture<Se
         Assert.Contains("Next possible time", Assert.Single(early.ApiErrorResponse!.ValidationErrors!).Reason);
     }
 
+    [Fact]
+    public async Task Decimal_range_is_checked_without_a_decimal_places_limit()
+    {
+        var api = await ClientApi.Login(factory);
+        var (journal, version) = await api.AddJournalWithVersion(null,
+            api.Column(1, PrimitiveDataType.Decimal, new ExpectedValueRangeApiRequest { ExpectedValueRangeType = ExpectedValueRangeType.MinMax, MinValue = 0, MaxValue = 10 }));
+
+        Assert.Equal(HttpStatusCode.BadRequest, (await api.Rows.Add(journal.Id, version.Id, Row(journal, version, "10.5"), default)).StatusCode);
+        var row = (await api.Rows.Add(journal.Id, version.Id, Row(journal, version, "9.5"), default)).Payload;
+        var edit = new EditJournalRowApiRequest { JournalId = journal.Id, VersionId = version.Id, RowId = row.Id, Reason = "Typo", Values = Row(journal, version, "10.5").Values };
+        Assert.Equal(HttpStatusCode.BadRequest, (await api.Rows.Edit(journal.Id, version.Id, row.Id, edit, default)).StatusCode);
+    }
+
     private static AddJournalRowApiRequest Row(JournalResponse journal, JournalVersionResponse version, params object?[] values) => new()
     {
         JournalId = journal.Id,
