@@ -68,13 +68,13 @@ public class LoginLinks : ComponentBase
                 __builder3.CloseComponent();
                 __builder3.AddMarkupContent(23, "\r\n                ");
                 __builder3.OpenComponent<MudBlazor.MudListItem<string>>(24);
-                __builder3.AddComponentParameter(25, "Text", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((string)((Microsoft.Extensions.Localization.IStringLocalizer)_localizer)["Account"]));
+                __builder3.AddComponentParameter(25, "Text", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((string)_localizer["Account"]));
                 __builder3.AddComponentParameter(26, "Icon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M12 6c1.1 0 2 .9 2 2s-.9 2-2 2-2-.9-2-2 .9-2 2-2m0 10c2.7 0 5.8 1.29 6 2H6c.23-.72 3.31-2 6-2m0-12C9.79 4 8 5.79 8 8s1.79 4 4 4 4-1.79 4-4-1.79-4-4-4zm0 10c-2.67 0-8 1.34-8 4v2h16v-2c0-2.66-5.33-4-8-4z\"/>"));
                 __builder3.AddComponentParameter(27, "Href", "/account/manage/index");
                 __builder3.CloseComponent();
                 __builder3.AddMarkupContent(28, "\r\n                ");
                 __builder3.OpenComponent<MudBlazor.MudListItem<string>>(29);
-                __builder3.AddComponentParameter(30, "Text", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((string)((Microsoft.Extensions.Localization.IStringLocalizer)_localizer)["Logout"]));
+                __builder3.AddComponentParameter(30, "Text", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>((string)_localizer["Logout"]));
                 __builder3.AddComponentParameter(31, "Icon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<g><rect fill=\"none\" height=\"24\" width=\"24\"/></g><g><path d=\"M11,7L9.6,8.4l2.6,2.6H2v2h10.2l-2.6,2.6L11,17l5-5L11,7z M20,19h-8v2h8c1.1,0,2-0.9,2-2V5c0-1.1-0.9-2-2-2h-8v2h8V19z\"/></g>"));
                 __builder3.AddComponentParameter(32, "Href", "/account/Logout");
                 __builder3.CloseComponent();
@@ -91,7 +91,7 @@ public class LoginLinks : ComponentBase
             __builder2.AddComponentParameter(37, "Color", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Nullable<global::MudBlazor.Color>>(Color.Info));
             __builder2.AddAttribute(38, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
             {
-                __builder3.AddContent(39, (string)((Microsoft.Extensions.Localization.IStringLocalizer)_localizer)["Login"]);
+                __builder3.AddContent(39, (string)_localizer["Login"]);
             }
             ));
             __builder2.CloseComponent();

@@ -17,7 +17,7 @@ public class CreatedOnValue : ComponentBase
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<GridColumn>(0);
-        __builder.AddComponentParameter(1, "Field", (string)("CreatedOn"));
+        __builder.AddComponentParameter(1, "Field", "CreatedOn");
         __builder.AddComponentParameter(2, "Title", (string)(Localizer["Created on"]));
         __builder.AddComponentParameter(3, "TextAlign", (Nullable<ColumnTextAlign>)((Nullable<ColumnTextAlign>)default(ColumnTextAlign)));
         __builder.AddComponentParameter(4, "FieldType", (Type)(typeof(DateTimeOffset)));

@@ -18,9 +18,9 @@ namespace Prirovan.DigitalLabJournal.Client.Components.Datatypes.SystemTypes.Dis
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<GridColumn>(0);
-            __builder.AddComponentParameter(1, "Field", (string)(Name));
-            __builder.AddComponentParameter(2, "Title", (string)(Title));
-            __builder.AddComponentParameter(3, "DisplayFormat", (string)(GetDisplayFormat()));
+            __builder.AddComponentParameter(1, "Field", Name);
+            __builder.AddComponentParameter(2, "Title", Title);
+            __builder.AddComponentParameter(3, "DisplayFormat", GetDisplayFormat());
             __builder.AddComponentParameter(4, "TextAlign", (Nullable<ColumnTextAlign>)(_telerikTextAlignConverter.GetTelerikTextAlign(TextAlign)));
             __builder.AddComponentParameter(5, "FieldType", (Type)(typeof(int)));
             __builder.AddAttribute(6, "HeaderTemplate", (RenderFragment)((__builder2) => {

@@ -118,7 +118,7 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Formgenerator.Com
                 contentBuilder.OpenComponent<MudText>(31);
                 contentBuilder.AddAttribute(32, "ChildContent", (RenderFragment)(textBuilder =>
                 {
-                    textBuilder.AddContent(33, (string)((IStringLocalizer)_localizer)["Add"]);
+                    textBuilder.AddContent(33, (string)_localizer["Add"]);
                 }));
                 contentBuilder.CloseComponent();
             }));
