@@ -227,11 +227,11 @@ internal sealed class JournalVersionManager
             }
         }
 
-        var industUTCDate = _utcDateTimeProvider.GetNow();
+        var releasedOn = _utcDateTimeProvider.GetNow();
 
         var userId = _httpContextAccessor.GetUserIdAsGuid();
 
-        var versionDbObj = _mapper.MapRelease(versionDbObject, industUTCDate, userId);
+        var versionDbObj = _mapper.MapRelease(versionDbObject, releasedOn, userId);
 
         _serviceLocator.JournalVersionRepository.ReleaseVersion(versionDbObj);
 
