@@ -166,7 +166,10 @@ public sealed class UserAdministrationApiTests : IClassFixture<ServerFactory>
         var refused = await _factory.CreateApiService().Post<LoginCommand, LoginResponse>(account.Login(),
             new LoginCommand { Email = email, Password = "2468", LoginType = LoginType.LoginByPin });
         Assert.Equal(nameof(LoginCommand.Email), Assert.Single(refused.ApiErrorResponse!.ValidationErrors!).Name);
-        var link = QueryHelpers.ParseQuery(Regex.Match(_factory.ReadMail(email), @"account/ConfirmEmail(\?\S+)").Groups[1].Value);
+        var mail = _factory.ReadMail(email);
+        var link = QueryHelpers.ParseQuery(Regex.Match(mail, @"account/ConfirmEmail(\?\S+)").Groups[1].Value);
+        Assert.False(link.ContainsKey("password"));
+        Assert.Contains("Assist123!", mail);
         var confirmed = await _factory.CreateApiService().Post<ConfirmEmailCommand, string>(account.ConfirmEmail(),
             new ConfirmEmailCommand { UserName = link["username"]!, Code = link["code"]! });
         Assert.True(confirmed.IsSuccessStatusCode);

@@ -39,18 +39,16 @@ public sealed class ClientNavigationUrls
 
     public string LoginPage() => "/account/login";
 
-    public string Login(string userName, string password) =>
+    public string Login(string userName) =>
         QueryHelpers.AddQueryString(LoginPage(), new Dictionary<string, string?>
         {
-            ["username"] = userName,
-            ["password"] = password
+            ["username"] = userName
         });
 
-    public string EmailConfirmed(string userName, string password) =>
+    public string EmailConfirmed(string userName) =>
         QueryHelpers.AddQueryString("/account/EmailConfirmed", new Dictionary<string, string?>
         {
-            ["username"] = userName,
-            ["password"] = password
+            ["username"] = userName
         });
 
     public static class Journaldesigner

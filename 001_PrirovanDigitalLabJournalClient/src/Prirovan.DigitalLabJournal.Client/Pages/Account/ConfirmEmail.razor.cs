@@ -18,7 +18,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account
     {
         private string _code;
         private string _userName;
-        private string _password;
         [Inject] private IAccountsClient _accountsClient { get; set; }
         [Inject] private SnackbarApiExceptionProvider _snackbarApiExceptionProvider { get; set; }
         [Inject] private NavigationHistory _navigationHistory { get; set; }
@@ -35,7 +34,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account
         {
             _navigationManager.TryGetQueryString<string>("code", out _code);
             _navigationManager.TryGetQueryString<string>("username", out _userName);
-            _navigationManager.TryGetQueryString<string>("password", out _password);
 
             _confirmEmailCommand = new()
             {
@@ -47,7 +45,7 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account
             if (response.IsSuccessStatusCode)
             {
                 _snackbar.Add(response.Payload, Severity.Success);
-                _navigationManager.NavigateTo(_clientUrls.EmailConfirmed(_userName, _password));
+                _navigationManager.NavigateTo(_clientUrls.EmailConfirmed(_userName));
             }
             else
             {

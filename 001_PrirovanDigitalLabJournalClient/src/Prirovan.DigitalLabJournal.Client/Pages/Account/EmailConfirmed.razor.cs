@@ -28,7 +28,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account
         private System.Timers.Timer _timer;
         private int _redirectCounterInSecond = 4;
         private string _userName;
-        private string _password;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -76,13 +75,12 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account
         {
             base.OnInitialized();
             _navigationManager.TryGetQueryString<string>("username", out _userName);
-            _navigationManager.TryGetQueryString<string>("password", out _password);
             StartTimer();
         }
 
         private void RedirectToLogin()
         {
-            _navigationManager.NavigateTo(_clientUrls.Login(_userName, _password));
+            _navigationManager.NavigateTo(_clientUrls.Login(_userName));
         }
 
         public void StartTimer()

@@ -51,9 +51,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account {
         [SupplyParameterFromQuery(Name = "username")]
         public string Username { get; set; }
 
-        [SupplyParameterFromQuery(Name = "password")]
-        public string Password { get; set; }
-
         [SupplyParameterFromQuery(Name = "logintype")]
         public string? SelectedLoginType { get; set; }
 
@@ -99,9 +96,6 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.Account {
             base.OnParametersSet();
             if (!String.IsNullOrEmpty(Username))
                 _loginCommand.Email = Username;
-
-            if (!String.IsNullOrEmpty(Password))
-                _loginCommand.Password = _encoderHelper.DecodeFromBase64(Password);
 
             if (!String.IsNullOrEmpty(SelectedLoginType) && Enum.TryParse(SelectedLoginType, out LoginType type))
                 _loginCommand.LoginType = type;

@@ -82,11 +82,11 @@ public sealed class ApplicationUserManager : UserManager<DrasalixUser>
         var link = QueryHelpers.AddQueryString($"{GetClientBaseUrl()}account/ConfirmEmail", new Dictionary<string, string?>
         {
             ["code"] = code,
-            ["username"] = user.UserName,
-            ["password"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(password))
+            ["username"] = user.UserName
         });
 
-        await SendEmailAsync(user, "Activate your account", $"An account has been created for you. Please activate it: {link}");
+        await SendEmailAsync(user, "Activate your account",
+            $"An account has been created for you. Please activate it: {link}\r\nThen sign in with this password: {password}");
     }
 
     private string GetClientBaseUrl()
