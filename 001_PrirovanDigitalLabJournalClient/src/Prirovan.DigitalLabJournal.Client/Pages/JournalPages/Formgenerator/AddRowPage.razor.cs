@@ -46,10 +46,7 @@ public partial class AddRowPage : CancelableComponent
 
         try
         {
-            _appStateManager.IsSmallScreenChanged += (obj, nav) =>
-            {
-                StateHasChanged();
-            };
+            _appStateManager.IsSmallScreenChanged += OnIsSmallScreenChanged;
 
             await InitializeToAddNewRow();
         }
@@ -124,5 +121,16 @@ public partial class AddRowPage : CancelableComponent
                 _recentlyEnteredRowsTableRef?.RefreshGrid();
             }
         }
+    }
+
+    private void OnIsSmallScreenChanged(object obj, EventArgs nav)
+    {
+        StateHasChanged();
+    }
+
+    public override void Dispose()
+    {
+        _appStateManager.IsSmallScreenChanged -= OnIsSmallScreenChanged;
+        base.Dispose();
     }
 }

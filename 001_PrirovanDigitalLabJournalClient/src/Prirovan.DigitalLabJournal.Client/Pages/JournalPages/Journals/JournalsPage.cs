@@ -141,10 +141,7 @@ public class JournalsPage : CancelableComponent
     {
         await base.OnInitializedAsync();
 
-        _appStateManager.IsSmallScreenChanged += (obj, nav) =>
-        {
-            StateHasChanged();
-        };
+        _appStateManager.IsSmallScreenChanged += OnIsSmallScreenChanged;
 
         _breadcrumbService.SetBreadcrumbItems(
         [
@@ -216,5 +213,16 @@ public class JournalsPage : CancelableComponent
     {
         var uriWithQuery = _navigationManager.GetUriWithQueryParameter("group", group?.Name);
         _navigationManager.NavigateTo(uriWithQuery);
+    }
+
+    private void OnIsSmallScreenChanged(object? obj, EventArgs nav)
+    {
+        StateHasChanged();
+    }
+
+    public override void Dispose()
+    {
+        _appStateManager.IsSmallScreenChanged -= OnIsSmallScreenChanged;
+        base.Dispose();
     }
 }

@@ -153,10 +153,7 @@ public class RowsPage : CancelableComponent
                 return;
             }
 
-            _appStateManager.IsSmallScreenChanged += (obj, nav) =>
-            {
-                StateHasChanged();
-            };
+            _appStateManager.IsSmallScreenChanged += OnIsSmallScreenChanged;
 
             List<BreadcrumbItem> breadcrumbs = new()
             {
@@ -223,5 +220,16 @@ public class RowsPage : CancelableComponent
             var url = _clientUrls.EditRowPage(_journal!.Id, _journalVersion?.Id ?? _activeVersion!.Id, rowId);
             _navigationManager.NavigateTo(url);
         }
+    }
+
+    private void OnIsSmallScreenChanged(object? obj, EventArgs nav)
+    {
+        StateHasChanged();
+    }
+
+    public override void Dispose()
+    {
+        _appStateManager.IsSmallScreenChanged -= OnIsSmallScreenChanged;
+        base.Dispose();
     }
 }

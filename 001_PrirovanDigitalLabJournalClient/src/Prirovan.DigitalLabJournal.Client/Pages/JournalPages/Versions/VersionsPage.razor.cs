@@ -79,10 +79,7 @@ public class VersionsPage : CancelableComponent
                 return;
             }
 
-            _appStateManager.IsSmallScreenChanged += delegate (object obj, EventArgs nav)
-            {
-                StateHasChanged();
-            };
+            _appStateManager.IsSmallScreenChanged += OnIsSmallScreenChanged;
 
             List<BreadcrumbItem> breadcrumbs = new List<BreadcrumbItem>()
             {
@@ -235,5 +232,16 @@ public class VersionsPage : CancelableComponent
         builder.AddComponentParameter(18, "OnEdit", EventCallback.Factory.Create(this, HandleOnEdit));
         builder.AddComponentParameter(19, "OnDelete", EventCallback.Factory.Create(this, HandleOnDelete));
         builder.CloseComponent();
+    }
+
+    private void OnIsSmallScreenChanged(object obj, EventArgs nav)
+    {
+        StateHasChanged();
+    }
+
+    public override void Dispose()
+    {
+        _appStateManager.IsSmallScreenChanged -= OnIsSmallScreenChanged;
+        base.Dispose();
     }
 }

@@ -14,7 +14,7 @@ using Prirovan.DigitalLabJournal.Client.Services;
 
 namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Tablegenerator.Components
 {
-    public partial class PreviewRowsTableDialog : ComponentBase
+    public partial class PreviewRowsTableDialog : ComponentBase, IDisposable
     {
         [Inject] private NavigationHistory _navigationHistory { get; set; }
         [Inject] private NavigationManager _navigationManager { get; set; }
@@ -99,10 +99,17 @@ namespace Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Tablegenerator.Co
         {
             await base.OnInitializedAsync();
 
-            _appStateManager.IsSmallScreenChanged += (obj, nav) =>
-            {
-                StateHasChanged();
-            };
+            _appStateManager.IsSmallScreenChanged += OnIsSmallScreenChanged;
+        }
+
+        private void OnIsSmallScreenChanged(object? obj, EventArgs nav)
+        {
+            StateHasChanged();
+        }
+
+        public void Dispose()
+        {
+            _appStateManager.IsSmallScreenChanged -= OnIsSmallScreenChanged;
         }
 
         private void OnCloseClick()
