@@ -68,7 +68,7 @@ internal static class ManageApi
         return app;
     }
 
-    /// <summary>Hands over to the provider's sign-in, which returns to the client's external-login page (host from "returnurl").</summary>
+    /// <summary>Hands over to the provider's sign-in, which returns to the client's external-login page (host from "returnurl" when it names this server, else this server).</summary>
     private static async Task<IResult> ChallengeExternalLogin(string provider, string? returnUrl, HttpRequest request, SignInManager<DrasalixUser> signInManager)
     {
         var scheme = (await signInManager.GetExternalAuthenticationSchemesAsync()).FirstOrDefault(s => string.Equals(s.Name, provider, StringComparison.OrdinalIgnoreCase));
@@ -77,8 +77,13 @@ internal static class ManageApi
             return ApiResults.Error(StatusCodes.Status404NotFound, $"The external login provider '{provider}' is not configured.");
         }
 
-        var origin = string.IsNullOrWhiteSpace(returnUrl) ? $"{request.Scheme}://{request.Host}{request.PathBase}"
+        var ownOrigin = $"{request.Scheme}://{request.Host}{request.PathBase}";
+        var origin = string.IsNullOrWhiteSpace(returnUrl) ? ownOrigin
             : returnUrl.Contains("://") ? returnUrl.TrimEnd('/') : $"{request.Scheme}://{returnUrl.TrimEnd('/')}";
+        if (!Uri.TryCreate(origin, UriKind.Absolute, out var target) || !string.Equals(target.Authority, request.Host.Value, StringComparison.OrdinalIgnoreCase))
+        {
+            origin = ownOrigin;
+        }
         return Results.Challenge(signInManager.ConfigureExternalAuthenticationProperties(scheme.Name, $"{origin}/account/ExternalLogin"), [scheme.Name]);
     }
 

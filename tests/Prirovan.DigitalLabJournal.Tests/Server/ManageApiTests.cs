@@ -151,6 +151,8 @@ public sealed class ManageApiTests : IClassFixture<ServerFactory>
         using var challenge = await new HttpClient(cookies, false).GetAsync("http://localhost/api/account/ExternalLogins/microsoft-account-login?returnurl=localhost");
         Assert.Equal(HttpStatusCode.Redirect, challenge.StatusCode);
         Assert.Equal("http://localhost/account/ExternalLogin", challenge.Headers.Location!.ToString());
+        using var foreign = await new HttpClient(cookies, false).GetAsync("http://localhost/api/account/ExternalLogins/microsoft-account-login?returnurl=https://example.org");
+        Assert.Equal("http://localhost/account/ExternalLogin", foreign.Headers.Location!.ToString());
 
         var login = await api.Post<LoginResponse>(_account.RegisterExternalLogin());
         Assert.Equal("external.user@digitallabjournal.local", ServerFactory.ReadTokenPayload(login.Payload.AuthResponse.AccessToken).GetProperty("email").GetString());
