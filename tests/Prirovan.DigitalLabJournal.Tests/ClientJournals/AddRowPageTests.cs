@@ -1,17 +1,10 @@
 using System.Reflection;
-using Blazored.LocalStorage;
 using Bunit;
-using Microsoft.AspNetCore.Authorization;
-using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
-using Prirovan.DigitalLabJournal.Application.Features.Account.Commands.Login;
-using Prirovan.DigitalLabJournal.Client;
 using Prirovan.DigitalLabJournal.Client.Contracts.Managers;
 using Prirovan.DigitalLabJournal.Client.Pages.JournalPages.Formgenerator;
 using Prirovan.DigitalLabJournal.Client.Services;
-using Prirovan.DigitalLabJournal.CrossCutting.Endpoints;
-using Prirovan.DigitalLabJournal.CrossCutting.Enums;
 using Prirovan.DigitalLabJournal.Tests.ClientLogIn;
 using Prirovan.DigitalLabJournal.Tests.Server;
 
@@ -22,13 +15,7 @@ public sealed class AddRowPageTests(ServerFactory factory) : IClassFixture<Serve
     [Fact]
     public async Task Add_row_page_stops_following_the_screen_size_when_left()
     {
-        var login = await factory.CreateApiService().Post<LoginCommand, LoginResponse>(new AccountEndpoints().Login(),
-            new LoginCommand { Email = ServerFactory.AdminEmail, Password = ServerFactory.AdminPassword });
-        await using var client = new ClientContext(factory);
-        client.Services.Add_Policies();
-        client.Services.AddCascadingAuthenticationState();
-        client.Services.AddTransient<IAuthorizationService, DefaultAuthorizationService>();
-        await client.Services.GetRequiredService<ILocalStorageService>().SetItemAsync(nameof(AppLocalStorage.AccessToken), login.Payload.AuthResponse.AccessToken);
+        await using var client = await ClientContext.SignedInAsAdmin(factory);
 
         client.Render<MudPopoverProvider>();
         var page = client.Render<AddRowPage>(p => p.Add(h => h.JournalId, Guid.NewGuid()));

@@ -1,4 +1,6 @@
+using Blazored.LocalStorage;
 using Bunit;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -16,6 +18,7 @@ using Prirovan.DigitalLabJournal.Client.Infrastructure;
 using Prirovan.DigitalLabJournal.Client.Infrastructure.Abstractions.Api;
 using Prirovan.DigitalLabJournal.Client.Providers;
 using Prirovan.DigitalLabJournal.Client.Services;
+using Prirovan.DigitalLabJournal.CrossCutting.Enums;
 using Prirovan.DigitalLabJournal.Tests.Server;
 
 namespace Prirovan.DigitalLabJournal.Tests.ClientLogIn;
@@ -60,6 +63,18 @@ public sealed class ClientContext : BunitContext
         DependencyInjectionExtension.Add_Drasalix_Client_Infrastructure(Services);
         Services.AddMudServices();
         Services.AddValidators();
+    }
+
+    /// <summary>A context signed in as the administrator, with the client's policies, for pages that ask for a permission.</summary>
+    public static async Task<ClientContext> SignedInAsAdmin(ServerFactory server)
+    {
+        var client = new ClientContext(server);
+        client.Services.Add_Policies();
+        client.Services.AddCascadingAuthenticationState();
+        client.Services.AddTransient<IAuthorizationService, DefaultAuthorizationService>();
+        var token = (await server.LoginResponse(ServerFactory.AdminEmail, ServerFactory.AdminPassword)).AuthResponse.AccessToken;
+        await client.Services.GetRequiredService<ILocalStorageService>().SetItemAsync(nameof(AppLocalStorage.AccessToken), token);
+        return client;
     }
 
     private sealed class BrowserJSRuntime(IJSInProcessRuntime browser) : IJSInProcessRuntime
